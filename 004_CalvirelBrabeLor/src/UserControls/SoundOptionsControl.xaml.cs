@@ -1,0 +1,222 @@
+using System.Windows;
+using System.Windows.Controls;
+using Calvirel.BrabeLor.BLL;
+using Calvirel.BrabeLor.CustomerControls;
+using Calvirel.BrabeLor.Models;
+using UserControl = System.Windows.Controls.UserControl;
+using System.Windows.Threading;
+using System.Windows.Input;
+using System.Windows.Media.Animation;
+using System.Windows.Controls.Primitives;
+
+namespace Calvirel.BrabeLor.UserControls
+{
+    /// <summary>
+    ///  Interaction logic for SoundOptionsControl.xaml
+    /// </summary>
+    public partial class SoundOptionsControl : UserControl
+	{
+        public IVolumeMovieElement Item
+		{
+			get
+			{
+                return this.item;
+			}
+			set
+			{
+				this.item = value;
+				SettingDefaultRadio();
+			}
+		}
+
+		/// <summary>
+		/// Volume as it was before the current drag, passed to SynchronizeItem so the change can be
+		/// recorded against its earlier value.
+		/// </summary>
+		private byte oldValue = 100;
+
+		private IVolumeMovieElement item;
+
+		public SoundOptionsControl()
+		{
+            this.InitializeComponent();
+		}
+
+		private delegate void SettingDefaultRadioDelegate();
+
+		private void SettingDefaultRadio()
+		{
+			if (this.Dispatcher.CheckAccess())
+			{
+				this.SetDefaultRadioMethod();
+			}
+			else
+			{
+				this.Dispatcher.Invoke(new SettingDefaultRadioDelegate(this.SetDefaultRadioMethod));
+			}
+
+		}
+
+		/// <summary>
+		/// Setting Item to null hides the control; otherwise the slider and both checkboxes are
+		/// loaded from the item.
+		/// </summary>
+		private void SetDefaultRadioMethod()
+		{
+				if (this.item != null)
+				{
+                    this.Visibility = Visibility.Visible;
+					this.sliderSoundVolume.Value = this.item.Volume;
+                    switch (item.Fade)
+                    {
+                        case SoundFadeInOut.In:
+					        checkboxSoundFadeIn.IsChecked = true;
+					        checkboxSoundFadeOut.IsChecked = false;
+                            break;
+                        case SoundFadeInOut.InOut:
+					        checkboxSoundFadeIn.IsChecked = true;
+					        checkboxSoundFadeOut.IsChecked = true;
+                            break;
+                        case SoundFadeInOut.Out:
+					        checkboxSoundFadeIn.IsChecked = false;
+					        checkboxSoundFadeOut.IsChecked = true;
+                            break;
+                        case SoundFadeInOut.None:
+					        checkboxSoundFadeIn.IsChecked = false;
+					        checkboxSoundFadeOut.IsChecked = false;
+                            break;
+                        default:
+                            break;
+                    }
+                }
+				else
+				{
+                    this.Visibility = Visibility.Collapsed;
+				}
+		}
+
+
+		private void sliderSoundVolume_ScrollDragStart(DragStartedEventArgs e)
+		{
+			// The slider value is truncated to a byte, for example 87.9 becomes 87.
+			oldValue = (byte)sliderSoundVolume.Value;
+		}
+
+		/// <summary>
+		/// Binding Volume property to slider.
+		/// </summary>
+		/// <param name="e">e</param>
+		private void SliderSoundVolume_ScrollDragCompleted(DragCompletedEventArgs e)
+		{
+            byte currentValue = (byte)sliderSoundVolume.Value;
+            // Only a real change is synchronized, so a drag that ends on the same value records
+            // nothing.
+            if (this.item != null && this.item.Volume != currentValue)
+            {
+                this.item.Volume = currentValue;
+                TimelineLibraryManager.GetInstance().SynchronizeItem(this.item, "Volume", oldValue);
+            }
+		}
+
+
+		private void SoundFadeIn_Checked(object sender, RoutedEventArgs e)
+		{
+			if (this.item != null)
+			{
+                // Only a change started by a mouse press is written back; programmatic changes
+                // from SetDefaultRadioMethod are ignored.
+                if (this.isMouseTrigger)
+                {
+                    SoundFadeInOut oldValue = this.item.Fade;
+                    // The new Fade value combines this checkbox with the other one; for example,
+                    // in checked with out checked gives InOut.
+                    if (this.checkboxSoundFadeOut.IsChecked.Value)
+                    {
+                        this.item.Fade = SoundFadeInOut.InOut;
+                    }
+                    else
+                    {
+                        this.item.Fade = SoundFadeInOut.In;
+                    }
+                    TimelineLibraryManager.GetInstance().SynchronizeItem(this.item, "Fade", oldValue);
+                }
+			}
+            // The flag is cleared after every change so that one mouse press updates the item only
+            // once.
+            isMouseTrigger = false;
+		}
+
+		private void SoundFadeIn_UnChecked(object sender, RoutedEventArgs e)
+		{
+			if (this.item != null)
+			{
+                if (this.isMouseTrigger)
+                {
+                    SoundFadeInOut oldValue = this.item.Fade;
+                    if (this.checkboxSoundFadeOut.IsChecked.Value)
+                    {
+                        this.item.Fade = SoundFadeInOut.Out;
+                    }
+                    else
+                    {
+                        this.item.Fade = SoundFadeInOut.None;
+                    }
+                    TimelineLibraryManager.GetInstance().SynchronizeItem(this.item, "Fade", oldValue);
+                }
+			}
+            isMouseTrigger = false;
+		}
+
+		private void SoundFadeOut_Checked(object sender, RoutedEventArgs e)
+		{
+			if (this.item != null)
+			{
+                if (this.isMouseTrigger)
+                {
+                    SoundFadeInOut oldValue = this.item.Fade;
+                    if (this.checkboxSoundFadeIn.IsChecked.Value)
+                    {
+                        this.item.Fade = SoundFadeInOut.InOut;
+                    }
+                    else
+                    {
+                        this.item.Fade = SoundFadeInOut.Out;
+                    }
+                    TimelineLibraryManager.GetInstance().SynchronizeItem(this.item, "Fade", oldValue);
+                }
+			}
+            isMouseTrigger = false;
+		}
+
+		private void SoundFadeOut_UnChecked(object sender, RoutedEventArgs e)
+		{
+			if (this.item != null)
+			{
+                if (this.isMouseTrigger)
+                {
+                    SoundFadeInOut oldValue = this.item.Fade;
+                    if (this.checkboxSoundFadeIn.IsChecked.Value)
+                    {
+                        this.item.Fade = SoundFadeInOut.In;
+                    }
+                    else
+                    {
+                        this.item.Fade = SoundFadeInOut.None;
+                    }
+                    TimelineLibraryManager.GetInstance().SynchronizeItem(this.item, "Fade", oldValue);
+                }
+			}
+            isMouseTrigger = false;
+		}
+
+        /// <summary>
+        /// Set by a mouse press on either checkbox and cleared by the next Checked or Unchecked
+        /// handler.
+        /// </summary>
+        private bool isMouseTrigger = false;
+        private void Checkbox_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            isMouseTrigger = true;
+        }
+	}
+}
