@@ -379,7 +379,7 @@ namespace Calvirel.BrabeLor.DAL
                 throw new FormatException(string.Format("LibraryXML: Getting fade value. Invalid xml format, missing attribute {0}", attributeName));
             }
 
-            SoundFadeInOut fade = SoundFadeInOut.NOFADE;
+            SoundFadeInOut fade = SoundFadeInOut.None;
 
             int fadeValue = 0;
             // The fade is stored as its integer enum value, not its name.
@@ -532,7 +532,7 @@ namespace Calvirel.BrabeLor.DAL
 
         protected TextAreaType ConvertStringToTextAreaType(string v)
         {
-            TextAreaType type = TextAreaType.Regular;
+            TextAreaType type = TextAreaType.Unknown;
             if (string.IsNullOrEmpty(v))
             {
                 return type;
@@ -553,7 +553,7 @@ namespace Calvirel.BrabeLor.DAL
 
         protected TextSupportType ConvertIntToTextSupportType(int v)
         {
-            TextSupportType type = TextSupportType.Basic;
+            TextSupportType type = TextSupportType.NotSupported;
             try
             {
                 type = (TextSupportType)v;
@@ -581,7 +581,7 @@ namespace Calvirel.BrabeLor.DAL
 
         protected SourceType ConvertIntToSourceType(int v)
         {
-            SourceType type = SourceType.UserDefined;
+            SourceType type = SourceType.UserCreated;
             try
             {
                 type = (SourceType)v;
@@ -609,7 +609,7 @@ namespace Calvirel.BrabeLor.DAL
 
         protected GraphicLocation ConvertIntToGraphicLocation(int l)
         {
-            GraphicLocation location = GraphicLocation.Local;
+            GraphicLocation location = GraphicLocation.Stationary;
             try
             {
                 location = (GraphicLocation)l;
@@ -637,12 +637,12 @@ namespace Calvirel.BrabeLor.DAL
 
         /// <summary>
         /// v must not be null, because ToLower is called on it. Matching ignores case, and any
-        /// unknown name gives LibraryName.NA. The stored names are "credit" and "tlcredit"
-        /// (singular), while the enum members are Credits and TlCredits.
+        /// unknown name gives LibraryName.Unknown. The stored names are "credit" and "tlcredit"
+        /// (singular), as are the enum members Credit and TLCredit.
         /// </summary>
         protected LibraryName ConvertStringToLibraryName(string v)
         {
-            LibraryName libName = LibraryName.NA;
+            LibraryName libName = LibraryName.Unknown;
             switch (v.ToLower())
             {
                 case "clips":
@@ -666,31 +666,31 @@ namespace Calvirel.BrabeLor.DAL
                     break;
 
                 case "sfx":
-                    libName = LibraryName.Sfx;
+                    libName = LibraryName.SFX;
                     break;
 
                 case "tlclips":
-                    libName = LibraryName.TlClips;
+                    libName = LibraryName.TLClips;
                     break;
 
                 case "tlgraphics":
-                    libName = LibraryName.TlGraphics;
+                    libName = LibraryName.TLGraphics;
                     break;
 
                 case "tlmusic":
-                    libName = LibraryName.TlMusic;
+                    libName = LibraryName.TLMusic;
                     break;
 
                 case "tlphoto":
-                    libName = LibraryName.TlPhoto;
+                    libName = LibraryName.TLPhoto;
                     break;
 
                 case "tlsfx":
-                    libName = LibraryName.TlSfx;
+                    libName = LibraryName.TLSFX;
                     break;
 
                 case "tltransition":
-                    libName = LibraryName.TlTransition;
+                    libName = LibraryName.TLTransition;
                     break;
 
                 case "transition":
@@ -702,15 +702,15 @@ namespace Calvirel.BrabeLor.DAL
                     break;
 
                 case "tltitle":
-                    libName = LibraryName.TlTitle;
+                    libName = LibraryName.TLTitle;
                     break;
 
                 case "credit":
-                    libName = LibraryName.Credits;
+                    libName = LibraryName.Credit;
                     break;
 
                 case "tlcredit":
-                    libName = LibraryName.TlCredits;
+                    libName = LibraryName.TLCredit;
                     break;
             }
 

@@ -110,7 +110,7 @@ namespace Calvirel.BrabeLor
 
                 // Each progress event adds its file to the Import library, even when finishedCount
                 // is zero or out of range.
-                CollectionLibraryManager.GetInstance().AddItem(filePath, Models.LibraryName.Import, Models.SourceType.Both);
+                CollectionLibraryManager.GetInstance().AddItem(filePath, Models.LibraryName.ImportClip, Models.SourceType.ImportedFromRemovableDevice);
 
                 // The Value is written only when finishedCount fits in the bar's range, so an
                 // out-of-range count leaves the bar unchanged.

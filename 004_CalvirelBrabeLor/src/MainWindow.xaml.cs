@@ -210,7 +210,7 @@ namespace Calvirel.BrabeLor
                 // would be torn down mid-operation.
                 Recorder recorder = Recorder.GetInstance();
                 Recorder.GraphState state = recorder.GetGraphState();
-                if (state == Recorder.GraphState.Running)
+                if (state == Recorder.GraphState.PreviewGraph)
                 { 
                     recorder.StopPreview(); 
                 }
@@ -236,7 +236,7 @@ namespace Calvirel.BrabeLor
                 su.Stop();
                 // Brief pause after Stop before State is read.
                 Thread.Sleep(20);
-                if (su.State == SoftwareUpdate.DownloadState.Done)
+                if (su.State == SoftwareUpdate.DownloadState.Downloaded)
                 {
                     if (System.Windows.MessageBoxResult.Yes == MessageBoxWindow.Show(this, Properties.Resources.MSG_AskInstallDownloadedUpadte, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes))
                     {

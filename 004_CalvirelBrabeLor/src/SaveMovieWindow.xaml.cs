@@ -106,14 +106,14 @@ namespace Calvirel.BrabeLor
                     string path = Folders.GetMovieXmlFile(movieName);
 
                     // init if not initialised
-                    if (!movielibrary.IsLibraryInitialized(LibraryName.MovieLibrary))
+                    if (!movielibrary.IsLibraryInitialized(LibraryName.Movies))
                     {
-                        movielibrary.InitilizeLibrary(LibraryName.MovieLibrary);
+                        movielibrary.InitilizeLibrary(LibraryName.Movies);
                     }
 
                     // A null item means the library did not accept the file even though the
                     // timeline was written.
-                    ILibraryItem item = movielibrary.AddItem(path, LibraryName.MovieLibrary, SourceType.FromMyMovie);
+                    ILibraryItem item = movielibrary.AddItem(path, LibraryName.Movies, SourceType.UserCreated);
 
                     if (item != null)
                     {

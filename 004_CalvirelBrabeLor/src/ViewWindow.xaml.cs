@@ -48,7 +48,7 @@ namespace Calvirel.BrabeLor
         {
             switch (newState)
             {
-                case PlaybackState.Playing:
+                case PlaybackState.Started:
                     playbackControl.EnterPlayState(true);
                     // Re-enabled only once playback actually runs, so a stale play-end before that
                     // is ignored.

@@ -177,18 +177,18 @@ namespace Calvirel.BrabeLor.UserControls
             switch (item.LibraryType)
             {
                 ///delete item from collection library
-                case LibraryName.Collection:
+                case LibraryName.Movies:
                 ///delete item from picture library
-                case LibraryName.Picture:
+                case LibraryName.Photo:
                 ///delete item from book library
-                case LibraryName.Book:
+                case LibraryName.ImportClip:
                     result = true;
                     break;
 
                 ///delete item from video library
-                case LibraryName.Video:
+                case LibraryName.Clips:
                 ///delete item from virtual set library
-                case LibraryName.VirtualSet:
+                case LibraryName.Music:
                     if (item.IsRemovable)
                     {
                         result = true;

@@ -22,7 +22,6 @@ using Calvirel.BrabeLor.RecordEngine;
 using Calvirel.BrabeLor.Update;
 using Calvirel.BrabeLor.Utils;
 using Microsoft.Win32;
-using Calvirel.BrabeLor.BLL.Importer;
 using Calvirel.BrabeLor.UserControls;
 using Timer = System.Timers.Timer;
 using ElapsedEventArgs = System.Timers.ElapsedEventArgs;
@@ -309,19 +308,19 @@ namespace Calvirel.BrabeLor.UserControls
 
             // First initialize the clip library and disable the record button
             clipsLibrary.ListSource = collectionManager.GetLibraryItems(clipsLibrary.LibName);
-            collectionManager.InitilizeLibrary(LibraryName.ClipLibrary);
+            collectionManager.InitilizeLibrary(LibraryName.Clips);
 
             soundsLibrary.ListSource = collectionManager.GetLibraryItems(soundsLibrary.LibName);
-            collectionManager.InitilizeLibrary(LibraryName.AudioLibrary);
+            collectionManager.InitilizeLibrary(LibraryName.Music);
 
             graphicsLibrary.ListSource = collectionManager.GetLibraryItems(graphicsLibrary.LibName);
-            collectionManager.InitilizeLibrary(LibraryName.GraphicsLibrary);
+            collectionManager.InitilizeLibrary(LibraryName.Graphics);
 
             transtionsLibrary.ListSource = collectionManager.GetLibraryItems(transtionsLibrary.LibName);
-            collectionManager.InitilizeLibrary(LibraryName.TransitionsLibrary);
+            collectionManager.InitilizeLibrary(LibraryName.Transition);
 
             moviesLibrary.ListSource = collectionManager.GetLibraryItems(moviesLibrary.LibName);
-            collectionManager.InitilizeLibrary(LibraryName.MovieLibrary);
+            collectionManager.InitilizeLibrary(LibraryName.Movies);
             SetUndoButtonBinding();
             #endregion
 
@@ -389,11 +388,11 @@ namespace Calvirel.BrabeLor.UserControls
         {
             switch (state)
             {
-                case SoftwareUpdateState.DOWNLOAD_ERROR:
+                case SoftwareUpdateState.DownloadFailed:
                     // fail to download
                     Trace.Error("Software update download failed.", ex);
                     break;
-                case SoftwareUpdateState.LOCAL_PACKAGE_DETECTED:
+                case SoftwareUpdateState.FoundInLocal:
                     // there's latest update, but this is a local package
                     {
                         Trace.Information("Software update found in local.");
@@ -410,7 +409,7 @@ namespace Calvirel.BrabeLor.UserControls
                         }
                     }
                     break;
-                case SoftwareUpdateState.NEW_UPDATE_DETECTED:
+                case SoftwareUpdateState.FoundOnWeb:
                     // there's latest update
                     {
                         Trace.Information("Software update found in web.");
@@ -437,11 +436,11 @@ namespace Calvirel.BrabeLor.UserControls
                         }
                     }
                     break;
-                case SoftwareUpdateState.NETWORK_BROKEN:
+                case SoftwareUpdateState.NoInternet:
                     // fail to check latest package
                     Trace.Information("No internet connection found.");
                     break;
-                case SoftwareUpdateState.NO_UPDATE_PACKAGE:
+                case SoftwareUpdateState.NoUpdate:
                     // there's no latest update
                     Trace.Information("No software update found.");
                     break;
@@ -552,7 +551,7 @@ namespace Calvirel.BrabeLor.UserControls
         {
             // A movie id with no library item is ignored, and the timeline keeps its current
             // movie.
-            ILibraryItem item = CollectionLibraryManager.GetInstance().GetLibraryItem(LibraryName.MovieLibrary, movieID);
+            ILibraryItem item = CollectionLibraryManager.GetInstance().GetLibraryItem(LibraryName.Movies, movieID);
             if (item != null)
             {
                 timelineManager.LoadMovie(item.Name);
@@ -900,7 +899,7 @@ namespace Calvirel.BrabeLor.UserControls
         {
             switch (newState)
             {
-                case PlaybackState.IsPlaying:
+                case PlaybackState.Started:
                     playbackControl.EnterPlayState(true);
                     SetPlaybackName(playbackManager.Name);
 
@@ -908,13 +907,13 @@ namespace Calvirel.BrabeLor.UserControls
                     {
                         // When a movie starts playing, the edited item is unselected and the
                         // options panel is emptied. Movie preview has no item to edit.
-                        timelineControl.UnselectContainerByType(LibraryName.EditingItem);
+                        timelineControl.UnselectContainerByType(LibraryName.Unknown);
                         // no need to display options when preview movie
                         DisplayOptions(null);
                     }
                     break;
-                case PlaybackState.IsPaused:
-                case PlaybackState.IsStopped:
+                case PlaybackState.Paused:
+                case PlaybackState.Stopped:
                     {
                         IPlayback playback = sender as IPlayback;
                         if (playback != null)
@@ -1073,7 +1072,7 @@ namespace Calvirel.BrabeLor.UserControls
             playbackControl.Visibility = Visibility.Hidden;
             previewControl.Visibility = Visibility.Hidden;
             previewControlForRecording.Visibility = Visibility.Visible;
-            timelineControl.UnselectContainerByType(LibraryName.EditingItem);
+            timelineControl.UnselectContainerByType(LibraryName.Unknown);
             m_optionsController.Item = null;
 
             EnableControlsForCapture(false);
@@ -1503,14 +1502,14 @@ namespace Calvirel.BrabeLor.UserControls
             {
                 switch (undoItem.Type)
                 {
-                    case UndoType.AddClip:
+                    case UndoType.AddNew:
                         UpdateItemOptionsControl(undoItem.UniqueID, undoItem.LibraryType);
                         break;
-                    case UndoType.AddGraphic:
-                    case UndoType.AddSound:
-                    case UndoType.MoveClip:
-                    case UndoType.MoveGraphic:
-                    case UndoType.MoveSound:
+                    case UndoType.Delete:
+                    case UndoType.Split:
+                    case UndoType.Switch:
+                    case UndoType.UpdateWidth:
+                    case UndoType.UpdateMarginLeft:
                         timelineControl.SetSelectedItem(undoItem.UniqueID, undoItem.LibraryType);
                         break;
                 }
@@ -1603,7 +1602,7 @@ namespace Calvirel.BrabeLor.UserControls
         {
             // Captured still images go into the photo library under the MyClips source. The view
             // still switches to the Clips tab.
-            ILibraryItem item = collectionManager.AddItem(filename, LibraryName.PhotoLibrary, SourceType.MyClips);
+            ILibraryItem item = collectionManager.AddItem(filename, LibraryName.Photo, SourceType.UserCreated);
             // Change tho the clip tab.
             if (item != null)
             {
@@ -1660,7 +1659,7 @@ namespace Calvirel.BrabeLor.UserControls
             {
                 return;
             }
-            ILibraryItem item = collectionManager.AddItem(filename, LibraryName.ClipLibrary, SourceType.MyClips);
+            ILibraryItem item = collectionManager.AddItem(filename, LibraryName.Clips, SourceType.UserCreated);
             // Change tho the clip tab.
             if (item != null)
             {
@@ -1801,8 +1800,8 @@ namespace Calvirel.BrabeLor.UserControls
 
                     bool isFileOnRemovableDrive = Folders.IsFileOnRemovableDrive(strFileName);
 
-                    CollectionLibraryManager.GetInstance().AddItem(strFileName, LibraryName.AudioLibrary,
-                        isFileOnRemovableDrive ? SourceType.FromUSB : SourceType.FromOtherPlace);
+                    CollectionLibraryManager.GetInstance().AddItem(strFileName, LibraryName.Music,
+                        isFileOnRemovableDrive ? SourceType.ImportedFromRemovableDevice : SourceType.ImportedFromHardDisk);
                 }
             }
             catch (ApplicationException appExce)
@@ -1839,8 +1838,8 @@ namespace Calvirel.BrabeLor.UserControls
 
                     bool isFileOnRemovableDrive = Folders.IsFileOnRemovableDrive(strFileName);
 
-                    CollectionLibraryManager.GetInstance().AddItem(strFileName, LibraryName.ClipLibrary,
-                        isFileOnRemovableDrive ? SourceType.FromUSB : SourceType.FromOtherPlace);
+                    CollectionLibraryManager.GetInstance().AddItem(strFileName, LibraryName.Clips,
+                        isFileOnRemovableDrive ? SourceType.ImportedFromRemovableDevice : SourceType.ImportedFromHardDisk);
                 }
             }
             catch (ApplicationException appExce)
@@ -1873,14 +1872,14 @@ namespace Calvirel.BrabeLor.UserControls
         {
             switch (libName)
             {
-                case LibraryName.ClipLibrary:
-                case LibraryName.TransitionsLibrary:
+                case LibraryName.Clips:
+                case LibraryName.Transition:
                     timelineControl.clipsCategory.IsChecked = true;
                     break;
-                case LibraryName.GraphicsLibrary:
+                case LibraryName.Graphics:
                     timelineControl.graphicsCategory.IsChecked = true;
                     break;
-                case LibraryName.AudioLibrary:
+                case LibraryName.Music:
                     timelineControl.soundsCategory.IsChecked = true;
                     break;
                 default:
@@ -1977,13 +1976,13 @@ namespace Calvirel.BrabeLor.UserControls
             DragDropEffects effects = DragDropEffects.None;
             switch (libraryName)
             {
-                case LibraryName.ClipLibrary:
-                case LibraryName.TransitionsLibrary:
-                case LibraryName.GraphicsLibrary:
-                case LibraryName.TimeLine:
-                case LibraryName.TimeLineClip:
-                case LibraryName.TimeLineGraphic:
-                case LibraryName.TimeLineSound:
+                case LibraryName.Clips:
+                case LibraryName.Transition:
+                case LibraryName.Graphics:
+                case LibraryName.TLPhoto:
+                case LibraryName.TLClips:
+                case LibraryName.TLGraphics:
+                case LibraryName.TLMusic:
                     // Only moves are allowed, and only for clip, transition, graphic and timeline
                     // sources. Any other library gives None, and then the drop does nothing.
                     effects = allowedEffects & DragDropEffects.Move;

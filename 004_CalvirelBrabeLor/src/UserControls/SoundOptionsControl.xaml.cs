@@ -69,15 +69,15 @@ namespace Calvirel.BrabeLor.UserControls
 					this.sliderSoundVolume.Value = this.item.Volume;
                     switch (item.Fade)
                     {
-                        case SoundFadeInOut.In:
+                        case SoundFadeInOut.FadeIn:
 					        checkboxSoundFadeIn.IsChecked = true;
 					        checkboxSoundFadeOut.IsChecked = false;
                             break;
-                        case SoundFadeInOut.InOut:
+                        case SoundFadeInOut.FadeInOut:
 					        checkboxSoundFadeIn.IsChecked = true;
 					        checkboxSoundFadeOut.IsChecked = true;
                             break;
-                        case SoundFadeInOut.Out:
+                        case SoundFadeInOut.FadeOut:
 					        checkboxSoundFadeIn.IsChecked = false;
 					        checkboxSoundFadeOut.IsChecked = true;
                             break;
@@ -132,11 +132,11 @@ namespace Calvirel.BrabeLor.UserControls
                     // in checked with out checked gives InOut.
                     if (this.checkboxSoundFadeOut.IsChecked.Value)
                     {
-                        this.item.Fade = SoundFadeInOut.InOut;
+                        this.item.Fade = SoundFadeInOut.FadeInOut;
                     }
                     else
                     {
-                        this.item.Fade = SoundFadeInOut.In;
+                        this.item.Fade = SoundFadeInOut.FadeIn;
                     }
                     TimelineLibraryManager.GetInstance().SynchronizeItem(this.item, "Fade", oldValue);
                 }
@@ -155,7 +155,7 @@ namespace Calvirel.BrabeLor.UserControls
                     SoundFadeInOut oldValue = this.item.Fade;
                     if (this.checkboxSoundFadeOut.IsChecked.Value)
                     {
-                        this.item.Fade = SoundFadeInOut.Out;
+                        this.item.Fade = SoundFadeInOut.FadeOut;
                     }
                     else
                     {
@@ -176,11 +176,11 @@ namespace Calvirel.BrabeLor.UserControls
                     SoundFadeInOut oldValue = this.item.Fade;
                     if (this.checkboxSoundFadeIn.IsChecked.Value)
                     {
-                        this.item.Fade = SoundFadeInOut.InOut;
+                        this.item.Fade = SoundFadeInOut.FadeInOut;
                     }
                     else
                     {
-                        this.item.Fade = SoundFadeInOut.Out;
+                        this.item.Fade = SoundFadeInOut.FadeOut;
                     }
                     TimelineLibraryManager.GetInstance().SynchronizeItem(this.item, "Fade", oldValue);
                 }
@@ -197,7 +197,7 @@ namespace Calvirel.BrabeLor.UserControls
                     SoundFadeInOut oldValue = this.item.Fade;
                     if (this.checkboxSoundFadeIn.IsChecked.Value)
                     {
-                        this.item.Fade = SoundFadeInOut.In;
+                        this.item.Fade = SoundFadeInOut.FadeIn;
                     }
                     else
                     {

@@ -339,19 +339,19 @@ namespace Calvirel.BrabeLor.UserControls
             switch (itemType)
             {
                 // ALL clears the clip and sound selections and leaves graphics selected.
-                case LibraryName.ALL:
+                case LibraryName.TLGraphics:
                     this.clipsContainer.UnselectListview();
                     this.soundsContainer.UnselectListview();
                     break;
-                case LibraryName.Graphics:
-                case LibraryName.Backgrounds:
-                case LibraryName.CharactorsAndProps:
+                case LibraryName.TLClips:
+                case LibraryName.TLPhoto:
+                case LibraryName.TLTransition:
                     this.graphicsContainer.UnselectListview();
                     this.soundsContainer.UnselectListview();
 
                     break;
-                case LibraryName.PhotoClip:
-                case LibraryName.PiPClip:
+                case LibraryName.TLMusic:
+                case LibraryName.TLSFX:
                     this.graphicsContainer.UnselectListview();
                     this.clipsContainer.UnselectListview();
                     break;
@@ -546,20 +546,20 @@ namespace Calvirel.BrabeLor.UserControls
             MoviesContainerControl container = null;
             switch (libraryName)
             {
-                case LibraryName.Graphics:
+                case LibraryName.TLClips:
 
-                case LibraryName.Backgrounds:
+                case LibraryName.TLPhoto:
 
-                case LibraryName.CharactorsAndProps:
-                case LibraryName.TextGraphic:
-                case LibraryName.OtherShow:
+                case LibraryName.TLTransition:
+                case LibraryName.TLTitle:
+                case LibraryName.TLCredit:
                     container = this.clipsContainer;
                     break;
-                case LibraryName.ALL:
+                case LibraryName.TLGraphics:
                     container = this.graphicsContainer;
                     break;
-                case LibraryName.PhotoClip:
-                case LibraryName.PiPClip:
+                case LibraryName.TLMusic:
+                case LibraryName.TLSFX:
                     container = this.soundsContainer;
                     break;
             }
@@ -599,7 +599,7 @@ namespace Calvirel.BrabeLor.UserControls
 
             // Timeline-type data is a saved movie. It highlights the whole background instead of a
             // single track and always allows Copy.
-            if (libraryName!=LibraryName.Timeline)
+            if (libraryName!=LibraryName.Movies)
             {
                 DragDropEffects effect = container.TimelineLibrary.GetDragDropEffect(libraryName, guid, e.AllowedEffects);
                 e.Effects = effect;
@@ -626,7 +626,7 @@ namespace Calvirel.BrabeLor.UserControls
             LibraryName libraryName = (LibraryName)e.Data.GetData("Type");
             // The highlight is undone in the same place DragEnter set it, either on the track or
             // on the background.
-            if (libraryName != LibraryName.Timeline)
+            if (libraryName != LibraryName.Movies)
             {
                 MoviesContainerControl container = sender as MoviesContainerControl;
                 container.Background = Brushes.Transparent;
@@ -644,7 +644,7 @@ namespace Calvirel.BrabeLor.UserControls
             Guid guid = new Guid(e.Data.GetData("Guid").ToString());
             MoviesContainerControl container = sender as MoviesContainerControl;
 
-            if (libraryName!= LibraryName.Timeline)
+            if (libraryName!= LibraryName.Movies)
             {
                 e.Effects = container.TimelineLibrary.GetDragDropEffect(libraryName, guid, e.AllowedEffects);
 
@@ -665,7 +665,7 @@ namespace Calvirel.BrabeLor.UserControls
             double offset=(double)e.Data.GetData("Offset");
             LibraryName destinationType =(LibraryName )e.Data.GetData("Type");
             TimelineLibraryManager manager = TimelineLibraryManager.GetInstance();
-            if (libraryName != LibraryName.Timeline)
+            if (libraryName != LibraryName.Movies)
             {
                 MoviesContainerControl container = sender as MoviesContainerControl;
                 e.Effects = container.TimelineLibrary.GetDragDropEffect(libraryName, guid, e.AllowedEffects);
