@@ -16,6 +16,8 @@ namespace Calvirel.BrabeLor.PresentationHelper
 
     public delegate void CustomizedErrorHandler(Exception ex);
 
+    public delegate void SingleClickEventHandler(ILibraryItem item);
+
     /// <summary>
     /// The drag delegates pass only the event args, without a sender.
     /// </summary>
