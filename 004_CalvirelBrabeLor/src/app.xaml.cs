@@ -119,9 +119,9 @@ namespace Calvirel.BrabeLor
 
                 if (tex.InnerException is ApplicationException)
                 {
-                    ApplicationException aex = e.Exception as ApplicationException;
+                    ApplicationException aex = tex.InnerException as ApplicationException;
                     Trace.UnexpectedError(aex);
-                    MessageBoxWindow.Show(this.MainWindow, aex.InnerException.Message);
+                    MessageBoxWindow.Show(this.MainWindow, aex.Message);
                     e.Handled = true;
                     return;
                 }

@@ -171,7 +171,7 @@ namespace Calvirel.BrabeLor.UserControls
         /// Collection, picture and book items can always be deleted; video and virtual set items
         /// only when IsRemovable is true; any other library type never can.
         /// </summary>
-        private bool IsValidBeDelete(ILibraryItem item)
+        internal static bool IsValidBeDelete(ILibraryItem item)
         {
             bool result = false;
             switch (item.LibraryType)
@@ -200,6 +200,50 @@ namespace Calvirel.BrabeLor.UserControls
                     break;
             }
             return result;
+        }
+
+        /// <summary>
+        /// Delete removes the selected item (see DeleteLibraryItem); a failure goes to CustomizedError.
+        /// </summary>
+        private void LibraryItem_PreviewKeyup(object sender, KeyEventArgs e)
+        {
+            if (e.Key != Key.Delete || this.SelectedItem == null)
+            {
+                return;
+            }
+            try
+            {
+                if (DeleteLibraryItem(this.SelectedItem))
+                {
+                    this.SelectedItem = null;
+                }
+            }
+            catch (Exception ex)
+            {
+                LibItemList_CustomizedError(ex);
+            }
+            e.Handled = true;
+        }
+
+        /// <summary>
+        /// Takes the item out of its library once the user agrees; false when IsValidBeDelete
+        /// refuses it or the user says no. The trash of MainControl deletes through here too.
+        /// </summary>
+        internal static bool DeleteLibraryItem(ILibraryItem item)
+        {
+            if (!IsValidBeDelete(item))
+            {
+                return false;
+            }
+            string question = item.LibraryType == LibraryName.Movies ?
+                Properties.Resources.MSG_AskRemoveMovieItem : Properties.Resources.MSG_AskRemoveLibraryItem;
+            if (MessageBoxResult.Yes != MessageBoxWindow.Show(Application.Current.MainWindow, question,
+                MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No))
+            {
+                return false;
+            }
+            CollectionLibraryManager.GetInstance().RemoveItem(item.UniqueID, item.LibraryType);
+            return true;
         }
 
         public event CustomizedErrorHandler CustomizedError;

@@ -1036,6 +1036,37 @@ namespace Calvirel.BrabeLor.UserControls
             e.Handled = true;
         }
 
+        /// <summary>
+        /// Deletes a dragged or selected item: a timeline element leaves the timeline, a library
+        /// item leaves its library where ContainerControl allows it and the user agrees.
+        /// </summary>
+        private void DeleteItem(LibraryName libType, Guid id)
+        {
+            // Timeline elements carry the TL* names the library items become on the timeline.
+            if (TimeLineLibrary.TimelineNames.ContainsValue(libType))
+            {
+                playbackManager.Stop();
+                timelineManager.RemoveItem(id, libType);
+                // Update the timeline width after the removing
+                TimeLineControlManager.GetInstance().SetTimeLineWidth(timelineManager.GetMaxValue());
+                UpdateItemOptionsControl(id, libType);
+                return;
+            }
+            try
+            {
+                ILibraryItem item = collectionManager.GetLibraryItem(libType, id);
+                if (item != null)
+                {
+                    ContainerControl.DeleteLibraryItem(item);
+                }
+            }
+            catch (Exception ex)
+            {
+                Trace.Error("Main Control: Failed to delete a library item.", ex);
+                MessageBoxWindow.Show(this.ParentWindow, ex is ApplicationException ? ex.Message : Properties.Resources.MSG_DeleteMovie);
+            }
+        }
+
         private void UpdateItemOptionsControl(Guid uniqueID, LibraryName libraryName)
         {
             m_optionsController.Item = null;
@@ -1545,11 +1576,7 @@ namespace Calvirel.BrabeLor.UserControls
                 IItem item = timelineControl.SelectedItem;
                 if (item != null)
                 {
-                    playbackManager.Stop();
-                    timelineManager.RemoveItem(item.UniqueID, item.LibraryType);
-                    // Update the timeline width after the removing
-                    TimeLineControlManager.GetInstance().SetTimeLineWidth(timelineManager.GetMaxValue());
-                    UpdateItemOptionsControl(item.UniqueID, item.LibraryType);
+                    DeleteItem(item.LibraryType, item.UniqueID);
                 }
             }
         }
