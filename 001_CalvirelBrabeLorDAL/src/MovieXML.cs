@@ -122,13 +122,13 @@ namespace Calvirel.BrabeLor.DAL
 
         /// <summary>
         /// Makes the timeline element of a TL* type. startTime and stopTime are the range in the
-        /// source file; referenceID is the library id of a graphic or transition. A title or graphic
-        /// without text areas gets one blank area.
+        /// source file; referenceID is the library id of a graphic or transition. A title without text
+        /// areas gets one blank area; a graphic without them takes no text.
         /// </summary>
         public static IMovieElement CreateElement(LibraryName type, Guid referenceID, Guid uniqueID, string fullPath,
             TimeSpan startTime, TimeSpan stopTime, BitmapSource thumbNail, string name, List<TextArea> areas)
         {
-            areas = areas ?? new List<TextArea> { new TextArea { TextBody = string.Empty } };
+            areas = areas ?? (type == LibraryName.TLGraphics ? new List<TextArea>() : new List<TextArea> { new TextArea { TextBody = string.Empty } });
             switch (type)
             {
                 case LibraryName.TLClips:
