@@ -883,6 +883,7 @@ namespace Calvirel.BrabeLor.UserControls
 
         void TimelineManager_TimelineChanged(TimeSpan position)
         {
+            TimeLineControlManager.GetInstance().SetTimeLineWidth(timelineManager.GetMaxValue());
             timelineControl.SetTimelineValue(position, false);
             playbackControl.SetEnabled(!timelineManager.IsTimelineEmpty);
             fieldName.Text = playbackManager.Name;
