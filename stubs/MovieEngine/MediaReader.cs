@@ -17,8 +17,6 @@ namespace Calvirel.BrabeLor.MovieEngine
         private const int THUMBNAILWIDTH = 80;
         private const int THUMBNAILHEIGHT = 60;
 
-        private static BitmapSource m_blankThumbNail;
-
         /// <summary>
         /// An AVI gives microseconds per frame times the frame count of its main header, a WAV the
         /// size of its data over its bytes per second. Any other file throws NotSupportedException.
@@ -70,17 +68,14 @@ namespace Calvirel.BrabeLor.MovieEngine
         }
 
         /// <summary>
-        /// The same frozen blank image for every file.
+        /// A frozen blank image for every file.
         /// </summary>
         public static BitmapSource GetThumbNail(string filePath)
         {
-            if (m_blankThumbNail == null)
-            {
-                m_blankThumbNail = BitmapSource.Create(THUMBNAILWIDTH, THUMBNAILHEIGHT, 96, 96, PixelFormats.Gray8, null,
-                    new byte[THUMBNAILWIDTH * THUMBNAILHEIGHT], THUMBNAILWIDTH);
-                m_blankThumbNail.Freeze();
-            }
-            return m_blankThumbNail;
+            BitmapSource blankThumbNail = BitmapSource.Create(THUMBNAILWIDTH, THUMBNAILHEIGHT, 96, 96, PixelFormats.Gray8, null,
+                new byte[THUMBNAILWIDTH * THUMBNAILHEIGHT], THUMBNAILWIDTH);
+            blankThumbNail.Freeze();
+            return blankThumbNail;
         }
 
         private static string ReadFourCC(BinaryReader reader)

@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using Calvirel.BrabeLor.BLL;
 using Calvirel.BrabeLor.Devices;
+using Calvirel.BrabeLor.MovieEngine;
+using Calvirel.BrabeLor.RecordEngine;
+using Calvirel.BrabeLor.Utils;
 using Xunit;
 
 namespace Calvirel.BrabeLor.Tests
@@ -16,7 +20,10 @@ namespace Calvirel.BrabeLor.Tests
 
         public void Dispose()
         {
-            Directory.Delete(m_root, true);
+            if (Directory.Exists(m_root))
+            {
+                Directory.Delete(m_root, true);
+            }
         }
 
         private DeviceDetector CreateDetector()
@@ -68,6 +75,24 @@ namespace Calvirel.BrabeLor.Tests
             Next();
             detector.FindOurStorageDevices();
             Assert.Equal("multiple", Next());
+        }
+
+        [Fact]
+        public void ARecordingIsAFileWithTheRecordedLength()
+        {
+            RecorderAdapter adapter = new RecorderAdapter();
+            Recorder recorder = Recorder.GetInstance();
+            recorder.RecordStarted += name => m_events.Add("started");
+            recorder.RecordFinished += name => m_events.Add(name);
+
+            adapter.StartPreview();
+            adapter.StartRecord(Folders.GetNextRecordVideoFile());
+            Assert.Equal("started", Next());
+            adapter.StopRecord();
+            string file = Next();
+
+            Assert.True(MediaReader.GetDuration(file) > TimeSpan.Zero);
+            File.Delete(file);
         }
     }
 }

@@ -65,6 +65,8 @@ namespace Calvirel.BrabeLor.Tests
         public void ExportWritesTheFileAndReportsIt()
         {
             TimelineLibraryManager timeline = TimelineLibraryManager.GetInstance();
+            // The desktop that Windows always has.
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
             string path = Folders.GetExportMovieFilePath("TimelineTests");
             string finished = null;
             TimeSpan duration = TimeSpan.Zero;
