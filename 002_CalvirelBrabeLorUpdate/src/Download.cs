@@ -162,7 +162,7 @@ namespace Calvirel.BrabeLor.Update
                     }
                 }
 
-                FileStream fs = new FileStream(m_destFile, FileMode.Append, FileAccess.Write);
+                FileStream fs = new FileStream(m_destFile, m_localFileSize > 0 ? FileMode.Append : FileMode.Create, FileAccess.Write);
                 requestState = new RequestState(webRequest, fs);
 
                 int retryTime = 3;

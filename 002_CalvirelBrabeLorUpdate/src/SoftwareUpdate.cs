@@ -356,7 +356,7 @@ namespace Calvirel.BrabeLor.Update
 
         private void DownloadProgress(object sender, long receviedBytes, long totalBytes, double rate)
         {
-            int percentage = ((int)(receviedBytes * 100.0F / totalBytes));
+            int percentage = (int)(receviedBytes * 100 / totalBytes);
             
             m_downloadState = percentage >= 100 ? DownloadState.Downloaded : DownloadState.Downloading;
 

@@ -173,7 +173,8 @@ namespace Calvirel.BrabeLor.BLL
             switch (libraryName)
             {
                 case LibraryName.Movies:
-                    return new MovieItem(id, filePath, name, null, TimeSpan.Zero, TimeSpan.Zero, thumbNail);
+                    // A movie is added right after the timeline was saved to it.
+                    return new MovieItem(id, filePath, name, null, TimeSpan.Zero, TimelineLibraryManager.GetInstance().GetMaxValue(), thumbNail);
                 case LibraryName.Photo:
                     return new ClipItem(id, filePath, name, null, TimeSpan.Zero, STILLDURATION, thumbNail, libraryName, sourceType, null);
                 case LibraryName.Clips:

@@ -1,5 +1,5 @@
 // Stand-in for the movie engine's export renderer: on a worker thread it writes the movie's length
-// as an uncompressed AVI of blank frames (one a second, 320x240 or 160x120) to the given path,
+// as an uncompressed AVI of blank frames (about one a second, 320x240 or 160x120) to the given path,
 // reporting progress per frame; a cancelled export deletes its partial file.
 using System;
 using System.IO;
@@ -61,18 +61,19 @@ namespace Calvirel.BrabeLor.MovieEngine
             int height = m_small ? 120 : 240;
             int frameSize = width * height * 3;
             int frames = Math.Max(1, (int)Math.Ceiling(m_duration.TotalSeconds * FRAMESPERSECOND));
-            TimeSpan length = TimeSpan.FromSeconds((double)frames / FRAMESPERSECOND);
+            // The frames share the movie's length, so the file lasts as long as the movie.
+            int microSecPerFrame = (int)Math.Round(m_duration.Ticks / 10.0 / frames);
             int moviSize = 4 + frames * (8 + frameSize);
             using (BinaryWriter writer = new BinaryWriter(File.Create(m_filePath)))
             {
                 Write(writer, "RIFF", 212 + moviSize, "AVI ", "LIST", 192, "hdrl");
                 // main header: time per frame, bytes per second, padding, flags, frames, initial
                 // frames, streams, buffer size, width, height and four reserved values
-                Write(writer, "avih", 56, 1000000 / FRAMESPERSECOND, frameSize * FRAMESPERSECOND, 0, 0, frames, 0, 1, frameSize, width, height, 0, 0, 0, 0);
+                Write(writer, "avih", 56, microSecPerFrame, frameSize * FRAMESPERSECOND, 0, 0, frames, 0, 1, frameSize, width, height, 0, 0, 0, 0);
                 Write(writer, "LIST", 116, "strl");
                 // stream header: type, handler, flags, priority and language, initial frames, scale,
                 // rate, start, length, buffer size, quality, sample size and the frame rectangle
-                Write(writer, "strh", 56, "vids", "DIB ", 0, 0, 0, 1, FRAMESPERSECOND, 0, frames, frameSize, -1, 0, 0, width | (height << 16));
+                Write(writer, "strh", 56, "vids", "DIB ", 0, 0, 0, microSecPerFrame, 1000000, 0, frames, frameSize, -1, 0, 0, width | (height << 16));
                 // format: a bottom-up 24-bit bitmap header
                 Write(writer, "strf", 40, 40, width, height, 1 | (24 << 16), 0, frameSize, 0, 0, 0, 0);
                 Write(writer, "LIST", moviSize, "movi");
@@ -88,7 +89,7 @@ namespace Calvirel.BrabeLor.MovieEngine
                     Thread.Sleep(FRAMEDELAY);
                     if (ExportProgressChanged != null)
                     {
-                        ExportProgressChanged(new ExportProgressEventArgs(m_name, TimeSpan.FromSeconds((double)i / FRAMESPERSECOND), length));
+                        ExportProgressChanged(new ExportProgressEventArgs(m_name, TimeSpan.FromTicks(10L * microSecPerFrame * i), m_duration));
                     }
                 }
             }

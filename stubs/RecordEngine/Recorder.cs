@@ -256,7 +256,8 @@ namespace Calvirel.BrabeLor.RecordEngine
                 }
                 if (n == 1)
                 {
-                    Post(PreviewStarted);
+                    // Read when the posted call runs: RecordControl subscribes after StartPreview.
+                    m_context.Post(delegate { Post(PreviewStarted); }, null);
                 }
                 VideoStreamUpdatedHandler handler = VideoStreamUpdated;
                 if (handler != null)

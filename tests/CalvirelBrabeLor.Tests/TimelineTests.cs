@@ -5,6 +5,7 @@ using System.Threading;
 using System.Xml.Linq;
 using Calvirel.BrabeLor.BLL;
 using Calvirel.BrabeLor.Models;
+using Calvirel.BrabeLor.MovieEngine;
 using Calvirel.BrabeLor.Utils;
 using Xunit;
 
@@ -69,7 +70,7 @@ namespace Calvirel.BrabeLor.Tests
             Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
             string path = Folders.GetExportMovieFilePath("TimelineTests");
             string finished = null;
-            TimeSpan duration = TimeSpan.Zero;
+            TimeSpan? duration = null;
             ManualResetEvent done = new ManualResetEvent(false);
             timeline.ExportProgressChanged += delegate(ExportProgressEventArgs args) { duration = args.Duration; };
             timeline.ExportFinished += delegate(string name) { finished = name; done.Set(); };
@@ -78,8 +79,8 @@ namespace Calvirel.BrabeLor.Tests
 
             Assert.True(done.WaitOne(10000));
             Assert.Equal(path, finished);
-            Assert.True(duration > TimeSpan.Zero);
-            Assert.True(File.Exists(path));
+            Assert.Equal(timeline.GetMaxValue(), duration);
+            Assert.Equal(timeline.GetMaxValue(), MediaReader.GetDuration(path));
             Assert.False(timeline.CancelExport());
             File.Delete(path);
         }

@@ -72,11 +72,14 @@ namespace Calvirel.BrabeLor.Tests
             Client program = StartProgram(port, port);
             Assert.Equal(SoftwareUpdateState.NoUpdate, program.Check());
 
-            byte[] installer = new byte[300000];
+            // 3,000,004 bytes: in single precision 100 times that over itself is below 100.
+            byte[] installer = new byte[3000004];
             new Random(1).NextBytes(installer);
             File.WriteAllBytes(Path.Combine(m_folder, "setup1.10.exe"), installer);
             File.WriteAllText(Path.Combine(m_folder, "setup1.9.exe"), "older than 1.10");
             Assert.Equal(SoftwareUpdateState.FoundOnWeb, program.Check());
+            // What an earlier download left, too short to be read as an installer.
+            File.WriteAllText(Path.Combine(Constants.GetUpdateDirectory(), "setup1.10.exe"), "partial");
             Assert.Equal(100, program.Download());
             Assert.Equal(SoftwareUpdate.DownloadState.Downloaded, program.State);
             Assert.Equal(installer, File.ReadAllBytes(Path.Combine(Constants.GetUpdateDirectory(), "setup1.10.exe")));

@@ -475,7 +475,8 @@ namespace Calvirel.BrabeLor.UserControls
                     // movie-load, import, view and export dialogs close.
                     if (intCount == 0)
                     {
-                        TestInstallUpdate();
+                        // On the UI thread: the offer may open the save dialog for the movie.
+                        this.Dispatcher.Invoke(new NoArgDelegate(TestInstallUpdate), null);
                     }
                 }
             }
@@ -1543,6 +1544,9 @@ namespace Calvirel.BrabeLor.UserControls
                     case UndoType.UpdateWidth:
                     case UndoType.UpdateMarginLeft:
                         timelineControl.SetSelectedItem(undoItem.UniqueID, undoItem.LibraryType);
+                        break;
+                    case UndoType.UpdateValue:
+                        m_optionsController.Item = timelineControl.SelectedItem;
                         break;
                 }
             }

@@ -96,7 +96,7 @@ namespace Calvirel.BrabeLor.Devices
 
         private static string[] FindRemovableDrives()
         {
-            return DriveInfo.GetDrives().Where(d => d.DriveType == DriveType.Removable).Select(d => d.Name).ToArray();
+            return DriveInfo.GetDrives().Where(d => d.DriveType == DriveType.Removable && d.IsReady).Select(d => d.Name).ToArray();
         }
 
         private void Poll(object state)

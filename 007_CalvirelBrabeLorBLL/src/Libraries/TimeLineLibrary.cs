@@ -185,9 +185,13 @@ namespace Calvirel.BrabeLor.Libraries
             }
         }
 
+        /// <summary>
+        /// Margin.Left over Width is the gap over Duration at every zoom, so the gap in time does not
+        /// depend on the scale of the moment (it changes before the pixels follow).
+        /// </summary>
         private static TimeSpan GetGap(IMovieElement item)
         {
-            return SelfDefineConvert.ConvertDoubleToTimeSpan(item.Margin.Left);
+            return TimeSpan.FromTicks((long)Math.Round(item.Duration.Ticks * item.Margin.Left / item.Width));
         }
 
         private static void SetGap(IMovieElement item, double left)
