@@ -81,7 +81,7 @@ namespace Calvirel.BrabeLor.Update
         {
             try
             {
-                if (m_thread != null && m_thread.IsAlive)
+                if (m_thread != null && m_thread.IsAlive && m_thread != Thread.CurrentThread)
                 {
                     m_thread.Abort();
                     m_thread = null;
@@ -126,7 +126,8 @@ namespace Calvirel.BrabeLor.Update
         {
             CleanUp(requestState);
 
-            if (DownloadError != null && m_thread != null && m_thread.IsAlive)
+            Thread thread = m_thread;
+            if (DownloadError != null && thread != null && thread.IsAlive)
             {
                 DownloadError(this, ex);
             }
@@ -148,7 +149,7 @@ namespace Calvirel.BrabeLor.Update
 
                 if (m_localFileSize > 0)
                 {
-                    webRequest.AddRange(Convert.ToInt32(m_localFileSize));
+                    webRequest.AddRange(m_localFileSize);
                 }
 
                 webRequest.Timeout = 30000;
@@ -188,6 +189,8 @@ namespace Calvirel.BrabeLor.Update
                 if (webResponse.ContentLength <= 0)
                 {
                     Trace.Information("Download - Total number of bytes invalid, quit. {0}, url={1}", webResponse.ContentLength, requestState.WebReq.RequestUri);
+                    webResponse.Close();
+                    RaiseDownloadError(requestState, new Exception("the server sent no file length"));
                     return;
                 }
 
@@ -300,7 +303,8 @@ namespace Calvirel.BrabeLor.Update
                 // NOTE: its very very important to make sure that if NOTHING else happens we set the event that 
                 // says the read is done.  Otherwise the app will hang indefinetly at the end b/c the caller will think
                 // we are still downloading
-                if (m_thread != null && m_thread.IsAlive)
+                Thread thread = m_thread;
+                if (thread != null && thread.IsAlive)
                 {
                     RaiseDownloadError(requestState, exc);
                 }

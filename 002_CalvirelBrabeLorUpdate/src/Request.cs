@@ -56,14 +56,12 @@ namespace Calvirel.BrabeLor.Update
 
         private static string SendRequest(string url, int timeout, string username, string password)
 		{				
-			HttpWebResponse response = SendHttpWebRequest(url, timeout, username, password);
-			
-			Stream stream = response.GetResponseStream();            
-			StreamReader sr = new StreamReader(stream, System.Text.Encoding.UTF8);
-			string str = sr.ReadToEnd();
-			sr.Close();
-			stream.Close();
-			response.Close();
+			string str;
+			using (HttpWebResponse response = SendHttpWebRequest(url, timeout, username, password))
+			using (StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8))
+			{
+				str = sr.ReadToEnd();
+			}
 
             str = System.Web.HttpUtility.UrlDecode(str);
 			

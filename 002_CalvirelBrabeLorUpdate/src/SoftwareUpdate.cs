@@ -114,7 +114,7 @@ namespace Calvirel.BrabeLor.Update
             FileVersionInfo localUpdateFile = GetLocalLatestUpdateFile();
             if (myResponse == null || myResponse.Version == null || myResponse.Version.Length == 0 || myResponse.Url == null || myResponse.Url.Length == 0)
             {
-                if (localUpdateFile != null && String.Compare(this.CurrentVersion, localUpdateFile.FileVersion.TrimEnd(' '), true) < 0)
+                if (localUpdateFile != null && CompareVersions(this.CurrentVersion, localUpdateFile.FileVersion.TrimEnd(' ')) < 0)
                 {
                     //do nothing
                 }
@@ -130,7 +130,7 @@ namespace Calvirel.BrabeLor.Update
             }
             else
             {
-                if (localUpdateFile != null && String.Compare(myResponse.Version, localUpdateFile.FileVersion.TrimEnd(' '), true) == 0)
+                if (localUpdateFile != null && CompareVersions(myResponse.Version, localUpdateFile.FileVersion.TrimEnd(' ')) == 0)
                 {
                     //now, check whether the local file is fully downloaded
                     newFilePath = localUpdateFile.FileName;
@@ -158,7 +158,11 @@ namespace Calvirel.BrabeLor.Update
                             return;
                         }
                     }
-
+                    else if (this.SoftwareUpdateEvent != null)
+                    {
+                        // without the server's size the local file cannot be told complete
+                        this.SoftwareUpdateEvent(this, SoftwareUpdateState.ErrorWhenCheckingUpdate, null);
+                    }
                 }
                 else
                 {
@@ -180,7 +184,7 @@ namespace Calvirel.BrabeLor.Update
                 FileVersionInfo localUpdateFile = FileVersionInfo.GetVersionInfo(filePath);
                 if (!string.IsNullOrEmpty(localUpdateFile.FileVersion))
                 {
-                    if (String.Compare(myResponse.Version, localUpdateFile.FileVersion.TrimEnd(' '), true) <= 0)
+                    if (CompareVersions(myResponse.Version, localUpdateFile.FileVersion.TrimEnd(' ')) <= 0)
                     {
                         newFilePath = localUpdateFile.FileName;
                         FileInfo localUpdateFileInfo = new FileInfo(newFilePath);
@@ -236,8 +240,10 @@ namespace Calvirel.BrabeLor.Update
             {
                 System.Diagnostics.Process.Start(newFilePath);
             }
-            catch(Exception)
-            { }
+            catch(Exception exc)
+            {
+                Trace.Warning("error when run the installer.", exc);
+            }
         }
 
 
@@ -293,7 +299,7 @@ namespace Calvirel.BrabeLor.Update
             foreach (string file in localUpdateFiles)
             {
                 FileVersionInfo fileVersionInfo = FileVersionInfo.GetVersionInfo(file);
-                if (string.IsNullOrEmpty(fileVersionInfo.ProductName))
+                if (string.IsNullOrEmpty(fileVersionInfo.ProductName) || string.IsNullOrEmpty(fileVersionInfo.FileVersion))
                     continue;
                 if (String.Compare(fileVersionInfo.ProductName.TrimEnd(' '), product, true) == 0)
                 {
@@ -302,7 +308,7 @@ namespace Calvirel.BrabeLor.Update
                         latestUpdateFile = fileVersionInfo;
                     }
                     else if (!string.IsNullOrEmpty(fileVersionInfo.FileVersion)
-                        && String.Compare(fileVersionInfo.FileVersion.TrimEnd(' '), latestUpdateFile.FileVersion.TrimEnd(' '), true) > 0)
+                        && CompareVersions(fileVersionInfo.FileVersion.TrimEnd(' '), latestUpdateFile.FileVersion.TrimEnd(' ')) > 0)
                     {
                         latestUpdateFile = fileVersionInfo;
                     }
@@ -310,6 +316,19 @@ namespace Calvirel.BrabeLor.Update
             }
 
             return latestUpdateFile;
+        }
+
+        /// <summary>
+        /// Orders versions by their numbers, so 1.10 comes after 1.9; texts that are no version keep the text order.
+        /// </summary>
+        private static int CompareVersions(string version1, string version2)
+        {
+            Version v1, v2;
+            if (Version.TryParse(version1, out v1) && Version.TryParse(version2, out v2))
+            {
+                return v1.CompareTo(v2);
+            }
+            return String.Compare(version1, version2, true);
         }
 
         private long GetUpdateFileSize(string url)

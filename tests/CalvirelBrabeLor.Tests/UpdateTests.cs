@@ -1,10 +1,13 @@
 using System;
+using System.CodeDom.Compiler;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Calvirel.BrabeLor.Common;
 using Calvirel.BrabeLor.Update;
+using Microsoft.CSharp;
 using Xunit;
 
 namespace Calvirel.BrabeLor.Tests
@@ -86,6 +89,30 @@ namespace Calvirel.BrabeLor.Tests
         }
 
         [Fact]
+        public void AnInstallerHereIsKnownByItsVersionAndLength()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            string product = FileVersionInfo.GetVersionInfo(Path.Combine(bin, "UpdateServer.exe")).ProductName;
+            string update = Constants.GetUpdateDirectory();
+            MakeInstaller(Path.Combine(update, "setup1.9.0.0.exe"), product, "1.9.0.0");
+            MakeInstaller(Path.Combine(update, "setup1.10.0.0.exe"), product, "1.10.0.0");
+            File.Copy(Path.Combine(update, "setup1.10.0.0.exe"), Path.Combine(m_folder, "setup1.10.0.0.exe"));
+            int port = FreePort();
+            Client program = StartProgram(port, port);
+            // 1.10 is above 1.9, and the one here is as long as the server's.
+            Assert.Equal(SoftwareUpdateState.FoundInLocal, program.Check());
+
+            // With no length from the server the one here cannot be told complete, and none can be downloaded.
+            File.WriteAllText(Path.Combine(m_folder, "setup1.10.0.0.exe"), "");
+            Assert.Equal(SoftwareUpdateState.ErrorWhenCheckingUpdate, program.Check());
+            foreach (string file in Directory.GetFiles(update, "setup*.exe"))
+                File.Delete(file);
+            Assert.Equal(SoftwareUpdateState.FoundOnWeb, program.Check());
+            program.Download();
+            Assert.Equal(SoftwareUpdate.DownloadState.Error, program.State);
+        }
+
+        [Fact]
         public void CheckWithNothingListeningReportsNoInternet()
         {
             Client program = StartProgram(FreePort(), FreePort());
@@ -124,6 +151,14 @@ namespace Calvirel.BrabeLor.Tests
             for (int i = 0; i < 100 && !Listening(serverPort); i++)
                 Thread.Sleep(50);
             return (Client)m_program.CreateInstanceAndUnwrap(typeof(Client).Assembly.FullName, typeof(Client).FullName);
+        }
+
+        private static void MakeInstaller(string path, string product, string version)
+        {
+            string source = string.Format("[assembly: System.Reflection.AssemblyProduct(\"{0}\")]"
+                + "[assembly: System.Reflection.AssemblyFileVersion(\"{1}\")] class Setup {{ static void Main() {{ }} }}", product, version);
+            CompilerParameters options = new CompilerParameters { GenerateExecutable = true, OutputAssembly = path };
+            Assert.False(new CSharpCodeProvider().CompileAssemblyFromSource(options, source).Errors.HasErrors);
         }
 
         private static bool Listening(int port)
