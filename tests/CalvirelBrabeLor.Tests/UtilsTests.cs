@@ -34,6 +34,13 @@ namespace Calvirel.BrabeLor.Tests
         }
 
         [Fact]
+        public void EveryTransitionAndGraphicIdMakesAGuid()
+        {
+            foreach (System.Reflection.FieldInfo id in typeof(Guids).GetFields().Where(field => field.IsLiteral))
+                new Guid((string)id.GetValue(null));
+        }
+
+        [Fact]
         public void LogKeepsMessagesWithTheirExceptionsAndDropsOldFiles()
         {
             string marker = Guid.NewGuid().ToString("N");

@@ -36,7 +36,7 @@ namespace Calvirel.BrabeLor.Utils
         public const string TransitionGuid_TVWipe = "{7B637FB6-91FE-43eb-90B0-54A75EFC10E2}";
 
         // Graphics
-        public const string GraphicGuid_TextType = "{B99DC897-9315-471c-85BB-1A5A242FB2EA}}";
+        public const string GraphicGuid_TextType = "{B99DC897-9315-471c-85BB-1A5A242FB2EA}";
         /// <summary>
         /// These graphic ids use the same braced text form as the transition ids.
         /// </summary>
