@@ -35,6 +35,11 @@ namespace Calvirel.BrabeLor
 
         private SplashWindow splash;
 
+        /// <summary>
+        /// Set by the splash thread once the splash exists, so CloseSplash never finds it unset.
+        /// </summary>
+        private ManualResetEvent splashCreated = new ManualResetEvent(false);
+
         MainControl mainControl;
 
         private void ShowSplash()
@@ -43,6 +48,7 @@ namespace Calvirel.BrabeLor
             // pumping until the splash is closed.
             splash = new SplashWindow();
             splash.Topmost = true;
+            splashCreated.Set();
             splash.ShowDialog();
         }
 
@@ -50,6 +56,7 @@ namespace Calvirel.BrabeLor
         {
             // The splash belongs to another thread, so it can only be closed through that thread's
             // dispatcher.
+            splashCreated.WaitOne();
             splash.Dispatcher.BeginInvoke(new NoArgDelegate(CloseSplashInternal));
         }
 

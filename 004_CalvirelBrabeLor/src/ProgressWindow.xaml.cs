@@ -97,10 +97,6 @@ namespace Calvirel.BrabeLor
             {
                 MessageBoxWindow.Show(this, Properties.Resources.MSG_FailCancelExport);
             }
-
-            // Reached on every path after confirmation, so the window closes even when cancelling
-            // failed.
-            Close();
         }
 
         public void UpdateProgress(double percentage)

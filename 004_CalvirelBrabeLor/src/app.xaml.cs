@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Windows;
+using System.Windows.Interop;
 using System.Windows.Threading;
 using Calvirel.BrabeLor.Utils;
 using Trace = Calvirel.BrabeLor.Utils.Trace;
@@ -59,15 +60,17 @@ namespace Calvirel.BrabeLor
         /// <param name="e">Event argument.</param>
         protected override void OnStartup(StartupEventArgs e)
         {
-            // Any other process with this process name ends startup here, before base.OnStartup
-            // raises the Startup event, so Application_StartUp never runs for a second copy.
+            // Another copy of this program that has no main window yet ends startup here, before
+            // base.OnStartup raises the Startup event. A copy with a window is left to
+            // Application_StartUp, which brings that window forward.
             Process currentProcess = Process.GetCurrentProcess(); // 当前进程
             Process[] processList = Process.GetProcesses();
             foreach (Process p in processList)
             {
                 if (p.Id != currentProcess.Id)
                 {
-                    if (p.ProcessName == currentProcess.ProcessName)
+                    if (p.ProcessName == currentProcess.ProcessName && p.MainWindowHandle == IntPtr.Zero
+                        && p.MainModule.FileName == currentProcess.MainModule.FileName)
                     {
                         Current.Shutdown();
                         Trace.Warning(currentProcess.ProcessName.ToString() + " Has been ShutDown!!");
@@ -95,7 +98,7 @@ namespace Calvirel.BrabeLor
             {
                 MainWindow window = new MainWindow();
                 window.Show();
-                SetForegroundWindow(hWnd);
+                SetForegroundWindow(new WindowInteropHelper(window).Handle);
             }
             else {
                 Trace.Information("An instance already running, quit.");

@@ -533,12 +533,8 @@ namespace Calvirel.BrabeLor.UserControls
                     if (MessageBoxResult.Yes == MessageBoxWindow.Show(this.ParentWindow, Properties.Resources.MSG_AskSaveCurrentMovie,
                         MessageBoxButton.YesNo, MessageBoxImage.Asterisk, MessageBoxResult.Yes))
                     {
-                        // save over
-                        if (!SaveCurrentMovie())
-                        {
-                            // try to save it
-                            MessageBoxWindow.Show(this.ParentWindow, Properties.Resources.MSG_MovieSaveFailed);
-                        }
+                        // save over; SaveCurrentMovie shows a failure itself
+                        SaveCurrentMovie();
                     }
                 }
                 // preview selected one.
@@ -747,7 +743,8 @@ namespace Calvirel.BrabeLor.UserControls
             }
             else // No video can be get.
             {
-                MessageBoxWindow.Show(this.ParentWindow, Properties.Resources.MSG_NoVideoInDevice);
+                // Like the import, the message is shown on the UI thread.
+                this.Dispatcher.BeginInvoke(new NoArgDelegate(delegate { MessageBoxWindow.Show(this.ParentWindow, Properties.Resources.MSG_NoVideoInDevice); }));
             } 
             #endregion
         }
@@ -1689,6 +1686,7 @@ namespace Calvirel.BrabeLor.UserControls
             // adding the clip to the library.
             if (string.IsNullOrEmpty(filename))
             {
+                btnEdit.IsEnabled = true;
                 return;
             }
             ILibraryItem item = collectionManager.AddItem(filename, LibraryName.Clips, SourceType.UserCreated);
@@ -1789,12 +1787,8 @@ namespace Calvirel.BrabeLor.UserControls
                 if (MessageBoxResult.Yes == MessageBoxWindow.Show(this.ParentWindow, Properties.Resources.MSG_AskSaveCurrentMovie,
                     MessageBoxButton.YesNo, MessageBoxImage.Asterisk, MessageBoxResult.Yes))
                 {
-                    // save over
-                    // try to save it
-                    if (!SaveCurrentMovie())
-                    {
-                        MessageBoxWindow.Show(this.ParentWindow, Properties.Resources.MSG_MovieSaveFailed);
-                    }
+                    // save over; SaveCurrentMovie shows a failure itself
+                    SaveCurrentMovie();
                 }
             }
             playbackControl.SetEnabled(false);
@@ -2027,8 +2021,9 @@ namespace Calvirel.BrabeLor.UserControls
         private void clipsLibrary_DragEnter(object sender, DragEventArgs e)
         {
             ContainerControl container = sender as ContainerControl;
-            LibraryName libName = (LibraryName)e.Data.GetData("Type");
-            e.Effects = GetDragDropEffectsExtension(libName, e.AllowedEffects);
+            // Files from outside carry no "Type" and cannot be dropped here.
+            object type = e.Data.GetData("Type");
+            e.Effects = type is LibraryName ? GetDragDropEffectsExtension((LibraryName)type, e.AllowedEffects) : DragDropEffects.None;
             if (e.Effects != DragDropEffects.None)
             {
                 DropTargetHelper.DragEnter(Application.Current.MainWindow, e.Data, e.GetPosition(container), e.Effects);
@@ -2045,8 +2040,8 @@ namespace Calvirel.BrabeLor.UserControls
         private void clipsLibrary_DragOver(object sender, DragEventArgs e)
         {
             ContainerControl container = sender as ContainerControl;
-            LibraryName libName = (LibraryName)e.Data.GetData("Type");
-            e.Effects = GetDragDropEffectsExtension(libName, e.AllowedEffects);
+            object type = e.Data.GetData("Type");
+            e.Effects = type is LibraryName ? GetDragDropEffectsExtension((LibraryName)type, e.AllowedEffects) : DragDropEffects.None;
             if (e.Effects != DragDropEffects.None)
             {
                 DropTargetHelper.DragOver(e.GetPosition(container), e.Effects);

@@ -217,6 +217,8 @@ namespace Calvirel.BrabeLor.UserControls
                 this.beginCapture.IsEnabled = true;
 
                 this.beginRecord.IsChecked = false;
+                // Handled, so the press does not go on to check the box and start recording.
+                e.Handled = true;
 
                 MessageBoxWindow.Show(Application.Current.MainWindow, string.Format(Properties.Resources.MSG_LowFreeSpaceForRecording, m_drive));
             }

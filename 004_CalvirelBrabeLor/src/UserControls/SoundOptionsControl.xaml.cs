@@ -63,6 +63,8 @@ namespace Calvirel.BrabeLor.UserControls
 		/// </summary>
 		private void SetDefaultRadioMethod()
 		{
+                // A press that toggled nothing must not make these changes look like the user's.
+                isMouseTrigger = false;
 				if (this.item != null)
 				{
                     this.Visibility = Visibility.Visible;

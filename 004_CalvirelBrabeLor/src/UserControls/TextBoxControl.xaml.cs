@@ -56,7 +56,11 @@ namespace Calvirel.BrabeLor.UserControls
 
         private void textBox_TextChanged(object sender, TextChangedEventArgs e)
         {
-            UpdateBackground();
+            // While the box has focus the placeholder stays hidden.
+            if (!textBox.IsKeyboardFocused)
+            {
+                UpdateBackground();
+            }
         }
 
         /// <summary>

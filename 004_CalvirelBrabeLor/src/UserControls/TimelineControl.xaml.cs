@@ -591,8 +591,14 @@ namespace Calvirel.BrabeLor.UserControls
         #region drag and drop methods
         protected virtual void List_DragEnter(object sender, DragEventArgs e)
         {
-            // Drag data must carry "Type" and "Guid" entries, and List_Drop also needs "Offset". A
-            // missing entry throws on the cast or on ToString.
+            // Drag data must carry "Type" and "Guid" entries, and List_Drop also needs "Offset".
+            // Files from outside carry none and cannot be dropped here.
+            if (!e.Data.GetDataPresent("Type"))
+            {
+                e.Effects = DragDropEffects.None;
+                e.Handled = true;
+                return;
+            }
             LibraryName libraryName = (LibraryName)e.Data.GetData("Type");
             Guid guid = new Guid(e.Data.GetData("Guid").ToString());
             MoviesContainerControl container=sender as MoviesContainerControl;
@@ -623,6 +629,10 @@ namespace Calvirel.BrabeLor.UserControls
         protected virtual void List_DragLeave(object sender, DragEventArgs e)
         {
             DropTargetHelper.DragLeave(e.Data);
+            if (!e.Data.GetDataPresent("Type"))
+            {
+                return;
+            }
             LibraryName libraryName = (LibraryName)e.Data.GetData("Type");
             // The highlight is undone in the same place DragEnter set it, either on the track or
             // on the background.
@@ -640,6 +650,12 @@ namespace Calvirel.BrabeLor.UserControls
 
         protected virtual void List_DragOver(object sender, DragEventArgs e)
         {
+            if (!e.Data.GetDataPresent("Type"))
+            {
+                e.Effects = DragDropEffects.None;
+                e.Handled = true;
+                return;
+            }
             LibraryName libraryName = (LibraryName)e.Data.GetData("Type");
             Guid guid = new Guid(e.Data.GetData("Guid").ToString());
             MoviesContainerControl container = sender as MoviesContainerControl;
