@@ -25,8 +25,8 @@ namespace Calvirel.BrabeLor.PresentationHelper
         {
             double result = 0;
             // Bindings deliver UnsetValue before their source resolves; answer 0 instead of
-            // letting the double cast throw.
-            if (value[0] == DependencyProperty.UnsetValue)
+            // letting either double cast throw.
+            if (value[0] == DependencyProperty.UnsetValue || value[1] == DependencyProperty.UnsetValue)
             {
                 return result;
             }
