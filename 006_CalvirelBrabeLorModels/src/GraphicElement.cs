@@ -138,7 +138,7 @@ namespace Calvirel.BrabeLor.Models
                     Position = parameters.Position;
                     Size     = parameters.Size;
                     Angle    = parameters.Angle;
-                    m_parameters.Remove(parameters);
+                    m_parameters.RemoveAt(m_parameters.Count - 1);
 
                     RaiseUndoEvent();
                 }
