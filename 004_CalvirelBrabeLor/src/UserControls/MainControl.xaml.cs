@@ -743,8 +743,7 @@ namespace Calvirel.BrabeLor.UserControls
             }
             else // No video can be get.
             {
-                // Like the import, the message is shown on the UI thread.
-                this.Dispatcher.BeginInvoke(new NoArgDelegate(delegate { MessageBoxWindow.Show(this.ParentWindow, Properties.Resources.MSG_NoVideoInDevice); }));
+                MessageBoxWindow.Show(this.ParentWindow, Properties.Resources.MSG_NoVideoInDevice);
             } 
             #endregion
         }
