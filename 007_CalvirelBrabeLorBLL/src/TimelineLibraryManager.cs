@@ -323,6 +323,8 @@ namespace Calvirel.BrabeLor.BLL
             {
                 AddItem(titles.FirstOrDefault(item => item.LibraryType == LibraryName.Credit), double.MaxValue);
             }
+            // The caller writes the new title and director next, also into a title and credit already there.
+            IsUnsaved = true;
             return true;
         }
 

@@ -533,8 +533,12 @@ namespace Calvirel.BrabeLor.UserControls
                     if (MessageBoxResult.Yes == MessageBoxWindow.Show(this.ParentWindow, Properties.Resources.MSG_AskSaveCurrentMovie,
                         MessageBoxButton.YesNo, MessageBoxImage.Asterisk, MessageBoxResult.Yes))
                     {
-                        // save over; SaveCurrentMovie shows a failure itself
-                        SaveCurrentMovie();
+                        // save over; SaveCurrentMovie shows a failure itself, and then the
+                        // unsaved movie stays instead of being replaced
+                        if (!SaveCurrentMovie())
+                        {
+                            return;
+                        }
                     }
                 }
                 // preview selected one.
@@ -1786,8 +1790,12 @@ namespace Calvirel.BrabeLor.UserControls
                 if (MessageBoxResult.Yes == MessageBoxWindow.Show(this.ParentWindow, Properties.Resources.MSG_AskSaveCurrentMovie,
                     MessageBoxButton.YesNo, MessageBoxImage.Asterisk, MessageBoxResult.Yes))
                 {
-                    // save over; SaveCurrentMovie shows a failure itself
-                    SaveCurrentMovie();
+                    // save over; SaveCurrentMovie shows a failure itself, and then the
+                    // unsaved movie stays instead of being replaced
+                    if (!SaveCurrentMovie())
+                    {
+                        return;
+                    }
                 }
             }
             playbackControl.SetEnabled(false);
