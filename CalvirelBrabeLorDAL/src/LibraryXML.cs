@@ -40,8 +40,8 @@ namespace Calvirel.BrabeLor.DAL
         protected const string TEXTBOUNDHEIGHT = "textboundheight";
         protected const string TEXTBOUNDWIDTH = "textboundwidth";
         protected const string TEXTTYPE = "texttype";
-        protected System.Xml.Linq.XElement m_rootElement;
-        protected System.Xml.Linq.XElement m_clipelement;
+        protected XElement m_rootElement;
+        protected XElement m_clipelement;
         protected string m_collectionElementName;
         protected string m_presentVersionKey = string.Empty;
         protected string m_libraryXmlFile;
