@@ -721,8 +721,7 @@ namespace Calvirel.BrabeLor.DAL
         {
             // Every new document is stamped with the running application version. IsUpdateNeeded
             // later compares that stamp with the build that opens the file.
-            XElement doc = new XElement(ROOT, new XAttribute(VERSION, PresentVersionKey));
-            return doc;
+            return new XElement(ROOT, new XAttribute(VERSION, PresentVersionKey));
         }
 
         /// <summary>
