@@ -149,12 +149,12 @@ namespace Calvirel.BrabeLor.DAL
         /// <summary>
         /// Null becomes an empty string so the result can always go into an XML attribute.
         /// </summary>
-        protected string GetValidString(object a)
+        protected string GetValidString(object value)
         {
             string retVal = string.Empty;
-            if (a != null)
+            if (value != null)
             {
-                retVal = a.ToString();
+                retVal = value.ToString();
             }
             return retVal;
         }
