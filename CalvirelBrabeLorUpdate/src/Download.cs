@@ -12,9 +12,9 @@ namespace Calvirel.BrabeLor.Update
     /// Download handler
     /// </summary>
     /// <param name="sender"></param>
-    /// <param name="receviedBytes"></param>
+    /// <param name="receivedBytes"></param>
     /// <param name="totalBytes"></param>
-    public delegate void DownloadProgressEventHandler(object sender, long receviedBytes, long totalBytes, double rate);
+    public delegate void DownloadProgressEventHandler(object sender, long receivedBytes, long totalBytes, double rate);
     public delegate void DownloadErrorEventHandler(object sender, Exception ex);
 
     /// <summary>
@@ -251,12 +251,12 @@ namespace Calvirel.BrabeLor.Update
                         // Write the bytes we just read from the web request, and try to read the next set asynchronously
                         requestState.ToStream.Write(requestState.DataBuffer, 0, bytesRead);
                         requestState.ToStream.Flush();
-                        requestState.ReceviedBytes += bytesRead;
+                        requestState.ReceivedBytes += bytesRead;
                         TimeSpan tc = DateTime.Now - requestState.StartTime;
                         double rate = 0;
                         if (tc.TotalSeconds > 2) // wait 2 seconds, so the rate is accurate than from few seconds.
-                            rate = Convert.ToDouble(requestState.ReceviedBytes) / 1024 / tc.TotalSeconds;
-                        if (requestState.ReceviedBytes == requestState.TotalBytes)
+                            rate = Convert.ToDouble(requestState.ReceivedBytes) / 1024 / tc.TotalSeconds;
+                        if (requestState.ReceivedBytes == requestState.TotalBytes)
                         {
                             // File ends. Now close the file
                             requestState.ToStream.Close();
@@ -265,7 +265,7 @@ namespace Calvirel.BrabeLor.Update
 
                         if (this.DownloadProgress != null)
                         {
-                            this.DownloadProgress(this, requestState.ReceviedBytes + m_localFileSize, requestState.TotalBytes + m_localFileSize, rate);
+                            this.DownloadProgress(this, requestState.ReceivedBytes + m_localFileSize, requestState.TotalBytes + m_localFileSize, rate);
                         }
                     }
                     catch (Exception exc1)
@@ -286,7 +286,7 @@ namespace Calvirel.BrabeLor.Update
                         requestState.ToStream = null;
                     }
 
-                    if (requestState.ReceviedBytes < requestState.TotalBytes)
+                    if (requestState.ReceivedBytes < requestState.TotalBytes)
                     {
                         Exception exception = new Exception("cannot receive the whole file, show internet access problem");
                         RaiseDownloadError(requestState, exception);

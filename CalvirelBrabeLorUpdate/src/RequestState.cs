@@ -19,7 +19,7 @@ namespace Calvirel.BrabeLor.Update
         public byte[] DataBuffer;
 
         // The amount read from the web access
-        public long ReceviedBytes;
+        public long ReceivedBytes;
 
         // The total amount to be read from the web access
         public long TotalBytes;

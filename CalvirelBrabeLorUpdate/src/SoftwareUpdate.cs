@@ -373,9 +373,9 @@ namespace Calvirel.BrabeLor.Update
             }
         }
 
-        private void DownloadProgress(object sender, long receviedBytes, long totalBytes, double rate)
+        private void DownloadProgress(object sender, long receivedBytes, long totalBytes, double rate)
         {
-            int percentage = (int)(receviedBytes * 100 / totalBytes);
+            int percentage = (int)(receivedBytes * 100 / totalBytes);
             
             m_downloadState = percentage >= 100 ? DownloadState.Downloaded : DownloadState.Downloading;
 
