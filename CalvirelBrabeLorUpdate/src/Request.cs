@@ -63,7 +63,7 @@ namespace Calvirel.BrabeLor.Update
 				str = sr.ReadToEnd();
 			}
 
-            str = System.Web.HttpUtility.UrlDecode(str);
+            str = HttpUtility.UrlDecode(str);
 			
 			return str;
 		}

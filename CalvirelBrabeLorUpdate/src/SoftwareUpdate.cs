@@ -238,7 +238,7 @@ namespace Calvirel.BrabeLor.Update
         {
             try
             {
-                System.Diagnostics.Process.Start(newFilePath);
+                Process.Start(newFilePath);
             }
             catch(Exception exc)
             {
