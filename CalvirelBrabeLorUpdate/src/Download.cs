@@ -156,10 +156,9 @@ namespace Calvirel.BrabeLor.Update
 
                 if (m_setConnectionLimit)
                 {
-                    HttpWebRequest hwr = webRequest;
-                    if (hwr != null && hwr.ServicePoint != null)
+                    if (webRequest.ServicePoint != null)
                     {
-                        hwr.ServicePoint.ConnectionLimit = 30;
+                        webRequest.ServicePoint.ConnectionLimit = 30;
                     }
                 }
 
