@@ -250,9 +250,9 @@ namespace Calvirel.BrabeLor.Update
         /// <summary>
         /// The thread function
         /// </summary>
-        private void DownloadFile(object responseObject)
+        private void DownloadFile(object downloadParameter)
         {
-            DownloadParameter param = (DownloadParameter)responseObject;
+            DownloadParameter param = (DownloadParameter)downloadParameter;
             UpdateResponse response = param.Response;
 
             newFilePath = Path.Combine(UpdatePath, string.Format("setup{0}.exe", response.Version));//a fake name
