@@ -82,7 +82,7 @@ namespace Calvirel.BrabeLor.Utils
         /// strFileName should be a bare name, because ".bmp" is appended. For example, "clip1"
         /// becomes &lt;Documents&gt;\Video Girl Clips\ThumbNail\Clips\clip1.bmp.
         /// </summary>
-        public static string CreatClipLibraryThumbNailPath(string strFileName)
+        public static string CreateClipLibraryThumbNailPath(string strFileName)
         {
             string buffer = GetProductDocumentDirectory();
             buffer = Path.Combine(buffer, THUMBNAILPATH);
@@ -97,7 +97,7 @@ namespace Calvirel.BrabeLor.Utils
         /// <summary>
         ///  Creates path to store thumbnails for graphics in the documents folder
         /// </summary>
-        public static string CreatGraphicLibraryThumbNailPath(string strFileName)
+        public static string CreateGraphicLibraryThumbNailPath(string strFileName)
         {
             string buffer = GetProductDocumentDirectory();
             buffer = Path.Combine(buffer, THUMBNAILPATH);
@@ -112,7 +112,7 @@ namespace Calvirel.BrabeLor.Utils
         /// <summary>
         /// Creates path to store thumbnails for Transitions in the documents folder
         /// </summary>
-        public static string CreatTransitionLibraryThumbNailPath(string strFileName)
+        public static string CreateTransitionLibraryThumbNailPath(string strFileName)
         {
             string buffer = GetProductDocumentDirectory();
             buffer = Path.Combine(buffer, THUMBNAILPATH);
@@ -127,7 +127,7 @@ namespace Calvirel.BrabeLor.Utils
         /// <summary>
         /// Creates path to store thumbnails for Music in the documents folder
         /// </summary>
-        public static string CreatMusicLibraryThumbNailPath(string strFileName)
+        public static string CreateMusicLibraryThumbNailPath(string strFileName)
         {
             string buffer = GetProductDocumentDirectory();
             buffer = Path.Combine(buffer, THUMBNAILPATH);
