@@ -328,9 +328,9 @@ namespace Calvirel.BrabeLor.Utils
             }
             // Only the extension of the browsed file is kept. For example, "C:\x\song.mp3" becomes
             // <Documents>\Video Girl Clips\Audios\<ticks>.mp3.
-            string file = Path.GetExtension(filename);
+            string extension = Path.GetExtension(filename);
             buffer = Path.Combine(buffer, String.Format("{0}.tmp", DateTime.Now.Ticks.ToString()));
-            buffer = Path.ChangeExtension(buffer, file);
+            buffer = Path.ChangeExtension(buffer, extension);
 
             return buffer;
         }
