@@ -77,7 +77,7 @@ namespace Calvirel.BrabeLor.Common
         {
             // ApplicationData is the per-user roaming folder. The result looks like
             // <AppData>\Calvirel\Ralvovik Video Girl.
-            string buffer = System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            string buffer = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             buffer = Path.Combine(buffer, COMPANYNAME);
             if ( !Directory.Exists(buffer) )
             {
@@ -91,7 +91,7 @@ namespace Calvirel.BrabeLor.Common
                 // than a raw IO error.
                 if ( info == null )
                 {
-                    throw new ApplicationException(Calvirel.BrabeLor.Common.Properties.Resources.MSG_CreateDataDirFail);
+                    throw new ApplicationException(Properties.Resources.MSG_CreateDataDirFail);
                 }
             }
             return buffer;
