@@ -74,8 +74,7 @@ namespace Calvirel.BrabeLor.Utils
         /// </summary>
         public static Guid GetTransitionGuid(Guid guid)
         {
-            Guid clsid = CLSID_TransitionCore;
-            return clsid;
+            return CLSID_TransitionCore;
         }
 
         #endregion
