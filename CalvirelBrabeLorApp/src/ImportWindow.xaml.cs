@@ -21,7 +21,7 @@ namespace Calvirel.BrabeLor
     /// <summary>
     /// Description for ImportWindow.
     /// </summary>
-    public partial class ImportWindow : System.Windows.Window
+    public partial class ImportWindow : Window
     {
         private delegate void UpdateProgressDelegate(int finishedCount, int totalCount, ImportStatus status, string filePath);
 

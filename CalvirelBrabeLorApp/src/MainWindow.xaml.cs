@@ -64,7 +64,7 @@ namespace Calvirel.BrabeLor
         {
             // Keeps the splash up for three more seconds; this sleep blocks the splash thread, not
             // the main UI thread.
-            System.Threading.Thread.Sleep(3000);
+            Thread.Sleep(3000);
 
             if (splash != null)
             {
@@ -101,13 +101,13 @@ namespace Calvirel.BrabeLor
             // The sound is started before InitializeComponent so it plays while the window is
             // being built.
             InitializeComponent();
-            this.SourceInitialized += new System.EventHandler(this.MainWindow_SourceInitialized);
+            this.SourceInitialized += new EventHandler(this.MainWindow_SourceInitialized);
                  
             this.InitializeMainWindow();
            
 
 
-            this.Loaded += new System.Windows.RoutedEventHandler(MainWindow_Loaded);
+            this.Loaded += new RoutedEventHandler(MainWindow_Loaded);
 
             this.IsVisibleChanged += new DependencyPropertyChangedEventHandler(MainWindow_IsVisibleChanged);
 
@@ -124,7 +124,7 @@ namespace Calvirel.BrabeLor
             }
         }
 
-        void MainWindow_Loaded(object sender, System.Windows.RoutedEventArgs e)
+        void MainWindow_Loaded(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -245,7 +245,7 @@ namespace Calvirel.BrabeLor
                 Thread.Sleep(20);
                 if (su.State == SoftwareUpdate.DownloadState.Downloaded)
                 {
-                    if (System.Windows.MessageBoxResult.Yes == MessageBoxWindow.Show(this, Properties.Resources.MSG_AskInstallDownloadedUpadte, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes))
+                    if (MessageBoxResult.Yes == MessageBoxWindow.Show(this, Properties.Resources.MSG_AskInstallDownloadedUpadte, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes))
                     {
                         // Installation runs on a separate thread so closing is not blocked by the
                         // install.
@@ -317,7 +317,7 @@ namespace Calvirel.BrabeLor
             this.PreviewKeyDown += new KeyEventHandler(MainWindow_PreviewKeyDown);
         }
 
-        private void Window_Closed(object sender, System.EventArgs e)
+        private void Window_Closed(object sender, EventArgs e)
         {
             Trace.Warning("App have been closed.");
         }

@@ -14,7 +14,7 @@ namespace Calvirel.BrabeLor
 	/// <summary>
 	/// Description for ViewWindow.
 	/// </summary>
-	public partial class ViewWindow : System.Windows.Window
+	public partial class ViewWindow : Window
 	{
         private TimelineLibraryManager m_timelineManager;
         private PlaybackManager m_playbackManager;

@@ -12,7 +12,7 @@ namespace Calvirel.BrabeLor.UserControls
     /// <summary>
     /// PlaybackControl.xaml 的交互逻辑
     /// </summary>
-    public partial class PlaybackControl : System.Windows.Controls.UserControl
+    public partial class PlaybackControl : UserControl
     {
         private delegate void UpdateButtonStateDelegate(bool b);
 
@@ -81,7 +81,7 @@ namespace Calvirel.BrabeLor.UserControls
         public void EnterPlayState(bool isPlay)
         {
             this.Dispatcher.Invoke(new UpdateButtonStateDelegate(EnterPlayStateInternal),
-                                                                                  System.Windows.Threading.DispatcherPriority.Normal,
+                                                                                  DispatcherPriority.Normal,
                                                                                   isPlay);                        
         }
 

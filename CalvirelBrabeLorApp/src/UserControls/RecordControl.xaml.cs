@@ -138,7 +138,7 @@ namespace Calvirel.BrabeLor.UserControls
             MessageBoxWindow.Show(Application.Current.MainWindow, string.Format(Properties.Resources.MSG_LowFreeSpaceForRecording, m_drive));
         }
 
-        private void BeginCapture_Click(object sender, System.Windows.RoutedEventArgs e)
+        private void BeginCapture_Click(object sender, RoutedEventArgs e)
         {
             string path = Folders.GetNextCaptureImageFile();
 
@@ -166,7 +166,7 @@ namespace Calvirel.BrabeLor.UserControls
             }
         }
 
-        private void BeginRecord_Checked(object sender, System.Windows.RoutedEventArgs e)
+        private void BeginRecord_Checked(object sender, RoutedEventArgs e)
         {
             // Disable capture button and recording button.
             this.beginCapture.IsEnabled = false;
@@ -185,7 +185,7 @@ namespace Calvirel.BrabeLor.UserControls
             }
         }
 
-        private void BeginRecord_Unchecked(object sender, System.Windows.RoutedEventArgs e)
+        private void BeginRecord_Unchecked(object sender, RoutedEventArgs e)
         {
             // Acts only when the graph is actually recording, so unchecking without recording does
             // nothing.

@@ -9,7 +9,7 @@ namespace Calvirel.BrabeLor.UserControls
 	/// <summary>
 	/// Interaction logic for TextBoxControl.xaml
 	/// </summary>
-	public partial class TextBoxControl : System.Windows.Controls.UserControl
+	public partial class TextBoxControl : UserControl
 	{
 		public TextBoxControl()
 		{
