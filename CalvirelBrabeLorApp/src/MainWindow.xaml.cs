@@ -96,7 +96,7 @@ namespace Calvirel.BrabeLor
 
 
             // start the start sound so the sound can coincide with the startup animation
-            StartStoryboards();
+            PlayStartSound();
 
             // The sound is started before InitializeComponent so it plays while the window is
             // being built.
@@ -155,9 +155,9 @@ namespace Calvirel.BrabeLor
 
         private void MainWindow_SourceInitialized(object sender, EventArgs e)
         {
-            IntPtr m_windowHandle = new WindowInteropHelper(this).Handle;
+            IntPtr windowHandle = new WindowInteropHelper(this).Handle;
 
-            HwndSource source = HwndSource.FromHwnd(m_windowHandle);
+            HwndSource source = HwndSource.FromHwnd(windowHandle);
             if (source != null) 
                 source.AddHook(WindowProc);
 
@@ -282,7 +282,7 @@ namespace Calvirel.BrabeLor
             Index1.Children.Add(mainControl);
         }     
    
-        private void StartStoryboards()
+        private void PlayStartSound()
         {
             try
             {
