@@ -22,9 +22,9 @@ namespace Calvirel.BrabeLor
 
 		}
 
-		private delegate MessageBoxResult MessageBoxDelegate1(Window owner, string text, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult);
+		private delegate MessageBoxResult ShowTextWithOptionsDelegate(Window owner, string text, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult);
 
-		private delegate MessageBoxResult MessageBoxDelegate2(Window owner, string text);
+		private delegate MessageBoxResult ShowTextDelegate(Window owner, string text);
 
 		/// <summary>
 		/// Can be called from any thread: off the owner's dispatcher thread the dialog is
@@ -32,19 +32,19 @@ namespace Calvirel.BrabeLor
 		/// </summary>
 		public static MessageBoxResult Show(Window owner, string text, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult)
 		{
-			MessageBoxResult resultSigleThread = MessageBoxResult.No;
+			MessageBoxResult result = MessageBoxResult.No;
 
 			try
 			{
 				if (owner.Dispatcher.CheckAccess())
 				{
-					resultSigleThread = ShowTextWithOptions(owner, text, button, icon, defaultResult);
+					result = ShowTextWithOptions(owner, text, button, icon, defaultResult);
 				}
 				else
 				{
 					// Invoke blocks the caller until the dialog closes, so the result can be
 					// returned directly.
-					resultSigleThread = (MessageBoxResult)owner.Dispatcher.Invoke(new MessageBoxDelegate1(ShowTextWithOptions), owner, text, button, icon, defaultResult);
+					result = (MessageBoxResult)owner.Dispatcher.Invoke(new ShowTextWithOptionsDelegate(ShowTextWithOptions), owner, text, button, icon, defaultResult);
 				}
 			}
 			catch (Exception ex)
@@ -52,7 +52,7 @@ namespace Calvirel.BrabeLor
 				Trace.Error("Message box window: Error when trying to show the message with options. {0}", ex);
 			}
 
-			return resultSigleThread;
+			return result;
 		}
 
 		private static MessageBoxResult ShowTextWithOptions(Window owner, string text, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult)
@@ -104,7 +104,7 @@ namespace Calvirel.BrabeLor
 				}
 				else
 				{
-					result = (MessageBoxResult)owner.Dispatcher.Invoke(new MessageBoxDelegate2(ShowText), owner, text);
+					result = (MessageBoxResult)owner.Dispatcher.Invoke(new ShowTextDelegate(ShowText), owner, text);
 				}
 			}
 			catch (Exception ex)
