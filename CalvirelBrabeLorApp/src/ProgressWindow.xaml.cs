@@ -111,11 +111,11 @@ namespace Calvirel.BrabeLor
             progressControl.Dispatcher.Invoke(new UpdateProgressDelegate(UpdateProgress), percentage);
         }
 
-        private void UpdateProgressInternal(double v)
+        private void UpdateProgressInternal(double percentage)
         {
             // Inverted so the bar shrinks, for example 30 percent gives Maximum minus 30;
             // out-of-range values are dropped.
-            double value = progressControl.Maximum - v;
+            double value = progressControl.Maximum - percentage;
 
             if (value >= progressControl.Minimum && value <= progressControl.Maximum)
             {
@@ -128,7 +128,7 @@ namespace Calvirel.BrabeLor
 
         protected delegate void CloseWindowDelegate();
         protected delegate void MessageBoxDelegate(string text);
-        protected delegate void UpdateProgressDelegate(double v);
+        protected delegate void UpdateProgressDelegate(double percentage);
 
         private void TimelineManager_OnExportProgressChanged(ExportProgressEventArgs args)
         {
@@ -160,9 +160,9 @@ namespace Calvirel.BrabeLor
             {
                 movieName = System.IO.Path.GetFileName(name);
             }
-            catch (Exception ignore)
+            catch (Exception ex)
             {
-                Trace.Warning("Progress Window: Failed to get export file name. Error: {0}", ignore.ToString());
+                Trace.Warning("Progress Window: Failed to get export file name. Error: {0}", ex.ToString());
             }
 
             string messageBoxText = string.Empty;
