@@ -27,7 +27,7 @@ namespace Calvirel.BrabeLor.UserControls
 
         public delegate void LowFreeDiskSpaceHandler();
 
-        private System.Timers.Timer m_checkDriverSizeTimer;
+        private System.Timers.Timer m_checkDriveSpaceTimer;
         private string m_drive;
 
         private delegate void UpdateControlStatusHandle();
@@ -46,10 +46,10 @@ namespace Calvirel.BrabeLor.UserControls
             this.beginRecord.IsEnabled = this.beginCapture.IsEnabled = false;
 
             // Timer to check hard disk free space during recording.
-            m_checkDriverSizeTimer = new System.Timers.Timer(60 * 1000);
+            m_checkDriveSpaceTimer = new System.Timers.Timer(60 * 1000);
             // Elapsed fires on a thread-pool thread, so the handler must marshal to the dispatcher
             // before touching controls.
-            m_checkDriverSizeTimer.Elapsed += new ElapsedEventHandler(m_checkDriverSizeTimer_Elapsed);
+            m_checkDriveSpaceTimer.Elapsed += new ElapsedEventHandler(m_checkDriveSpaceTimer_Elapsed);
 
             // Register RecordEngine event handler.
             m_recorder = RecordEngine.Recorder.GetInstance();
@@ -100,7 +100,7 @@ namespace Calvirel.BrabeLor.UserControls
         /// Runs once a minute while recording; m_drive is the drive letter set when the record
         /// button was pressed.
         /// </summary>
-        void m_checkDriverSizeTimer_Elapsed(object sender, ElapsedEventArgs e)
+        void m_checkDriveSpaceTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             try
             {
@@ -120,7 +120,7 @@ namespace Calvirel.BrabeLor.UserControls
         private void OnLowFreeDiskSpaceHandler()
         {
             // Stopped first so another tick cannot report low space again while this runs.
-            m_checkDriverSizeTimer.Stop();
+            m_checkDriveSpaceTimer.Stop();
 
             if (m_adapter != null)
             {
@@ -177,7 +177,7 @@ namespace Calvirel.BrabeLor.UserControls
             string path = Folders.GetNextRecordVideoFile();
             // The disk check is started before recording so low space is caught from the first
             // minute.
-            m_checkDriverSizeTimer.Start();
+            m_checkDriveSpaceTimer.Start();
 
             if (m_adapter != null)
             {
@@ -192,7 +192,7 @@ namespace Calvirel.BrabeLor.UserControls
             if (m_adapter.GraphState == RecordEngine.Recorder.GraphState.Recording)
             {
                 m_adapter.StopRecord();
-                m_checkDriverSizeTimer.Stop();
+                m_checkDriveSpaceTimer.Stop();
 
                 m_adapter.StartPreview();
 
