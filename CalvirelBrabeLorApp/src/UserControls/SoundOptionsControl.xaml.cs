@@ -25,7 +25,7 @@ namespace Calvirel.BrabeLor.UserControls
 			set
 			{
 				this.item = value;
-				SettingDefaultRadio();
+				LoadItem();
 			}
 		}
 
@@ -33,7 +33,7 @@ namespace Calvirel.BrabeLor.UserControls
 		/// Volume as it was before the current drag, passed to SynchronizeItem so the change can be
 		/// recorded against its earlier value.
 		/// </summary>
-		private byte oldValue = 100;
+		private byte oldVolume = 100;
 
 		private IVolumeMovieElement item;
 
@@ -42,17 +42,17 @@ namespace Calvirel.BrabeLor.UserControls
             this.InitializeComponent();
 		}
 
-		private delegate void SettingDefaultRadioDelegate();
+		private delegate void LoadItemDelegate();
 
-		private void SettingDefaultRadio()
+		private void LoadItem()
 		{
 			if (this.Dispatcher.CheckAccess())
 			{
-				this.SetDefaultRadioMethod();
+				this.LoadItemInternal();
 			}
 			else
 			{
-				this.Dispatcher.Invoke(new SettingDefaultRadioDelegate(this.SetDefaultRadioMethod));
+				this.Dispatcher.Invoke(new LoadItemDelegate(this.LoadItemInternal));
 			}
 
 		}
@@ -61,7 +61,7 @@ namespace Calvirel.BrabeLor.UserControls
 		/// Setting Item to null hides the control; otherwise the slider and both checkboxes are
 		/// loaded from the item.
 		/// </summary>
-		private void SetDefaultRadioMethod()
+		private void LoadItemInternal()
 		{
                 // A press that toggled nothing must not make these changes look like the user's.
                 isMouseTrigger = false;
@@ -101,7 +101,7 @@ namespace Calvirel.BrabeLor.UserControls
 		private void sliderSoundVolume_ScrollDragStart(DragStartedEventArgs e)
 		{
 			// The slider value is truncated to a byte, for example 87.9 becomes 87.
-			oldValue = (byte)sliderSoundVolume.Value;
+			oldVolume = (byte)sliderSoundVolume.Value;
 		}
 
 		/// <summary>
@@ -116,7 +116,7 @@ namespace Calvirel.BrabeLor.UserControls
             if (this.item != null && this.item.Volume != currentValue)
             {
                 this.item.Volume = currentValue;
-                TimelineLibraryManager.GetInstance().SynchronizeItem(this.item, "Volume", oldValue);
+                TimelineLibraryManager.GetInstance().SynchronizeItem(this.item, "Volume", oldVolume);
             }
 		}
 
@@ -126,7 +126,7 @@ namespace Calvirel.BrabeLor.UserControls
 			if (this.item != null)
 			{
                 // Only a change started by a mouse press is written back; programmatic changes
-                // from SetDefaultRadioMethod are ignored.
+                // from LoadItemInternal are ignored.
                 if (this.isMouseTrigger)
                 {
                     SoundFadeInOut oldValue = this.item.Fade;
