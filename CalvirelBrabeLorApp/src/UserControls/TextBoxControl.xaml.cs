@@ -101,13 +101,13 @@ namespace Calvirel.BrabeLor.UserControls
         /// <summary>
         /// Characters not allowed in Windows file names.
         /// </summary>
-        string[] invalidNames = new string[] {"/", "\\", ":", "*", "?", "<", ">", "|", "\""};
+        string[] invalidCharacters = new string[] {"/", "\\", ":", "*", "?", "<", ">", "|", "\""};
         private void textBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             string str = e.Text;
-            foreach(string name in invalidNames)
+            foreach(string character in invalidCharacters)
             {
-                if (str.Contains(name))
+                if (str.Contains(character))
                 {
                     // Marking the input handled drops the whole composition if it holds any
                     // blocked character; pasted text does not pass through this event.
