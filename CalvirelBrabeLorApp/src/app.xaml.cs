@@ -73,7 +73,7 @@ namespace Calvirel.BrabeLor
                         && p.MainModule.FileName == currentProcess.MainModule.FileName)
                     {
                         Current.Shutdown();
-                        Trace.Warning(currentProcess.ProcessName.ToString() + " Has been ShutDown!!");
+                        Trace.Warning(currentProcess.ProcessName + " Has been ShutDown!!");
                         return;
                     }
                 }
