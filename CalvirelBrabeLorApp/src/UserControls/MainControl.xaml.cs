@@ -22,7 +22,6 @@ using Calvirel.BrabeLor.RecordEngine;
 using Calvirel.BrabeLor.Update;
 using Calvirel.BrabeLor.Utils;
 using Microsoft.Win32;
-using Calvirel.BrabeLor.UserControls;
 using Timer = System.Timers.Timer;
 using ElapsedEventArgs = System.Timers.ElapsedEventArgs;
 
@@ -260,7 +259,7 @@ namespace Calvirel.BrabeLor.UserControls
             {
                 // busy.jpg is loaded from the folder of the entry executable. If it is missing or
                 // unreadable, this is only logged and busyImg has no image.
-                Uri unclearUri = new Uri(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "busy.jpg"));
+                Uri unclearUri = new Uri(Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "busy.jpg"));
                 BitmapImage unclearImage = new BitmapImage();
                 unclearImage.BeginInit();
                 unclearImage.UriSource = unclearUri;
@@ -725,7 +724,7 @@ namespace Calvirel.BrabeLor.UserControls
                 // The search covers every folder on the drive. If it throws, for instance because
                 // the drive has already gone, videoFiles stays null and the user gets the no-video
                 // message.
-                videoFiles = System.IO.Directory.GetFiles(args.DriveLetter, "*.avi", System.IO.SearchOption.AllDirectories);
+                videoFiles = Directory.GetFiles(args.DriveLetter, "*.avi", SearchOption.AllDirectories);
             }
             catch (Exception e)
             {
@@ -755,7 +754,7 @@ namespace Calvirel.BrabeLor.UserControls
         private void DoImport(string[] videoFiles)
         {
             ImportWindow importWin = new ImportWindow();
-            importWin.MediaType = Calvirel.BrabeLor.BLL.Importer.MediaType.Video;
+            importWin.MediaType = Importer.MediaType.Video;
             importWin.SourceFiles = videoFiles;
             importWin.Owner = this.ParentWindow;
             importWin.ShowDialog();
@@ -1205,7 +1204,7 @@ namespace Calvirel.BrabeLor.UserControls
         {
             Binding binding = new Binding();
             binding.Path = new PropertyPath("IsUndoable");
-            binding.Source = Calvirel.BrabeLor.BLL.UndoLibraryManager.GetInstance();
+            binding.Source = UndoLibraryManager.GetInstance();
             btnUndo.SetBinding(IsEnabledProperty, binding);
         }
 
@@ -1530,7 +1529,7 @@ namespace Calvirel.BrabeLor.UserControls
         private void BtnUndo_Click(object sender, RoutedEventArgs e)
         {
             playbackManager.Stop();
-            UndoItem undoItem = Calvirel.BrabeLor.BLL.UndoLibraryManager.GetInstance().Undo();
+            UndoItem undoItem = UndoLibraryManager.GetInstance().Undo();
             if (undoItem != null)
             {
                 switch (undoItem.Type)
