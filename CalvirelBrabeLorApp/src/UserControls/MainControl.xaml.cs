@@ -36,14 +36,14 @@ namespace Calvirel.BrabeLor.UserControls
         // To read configuration from app.config
         private double m_usbTimerTick = 1.0;
 
-        private delegate void DoImportHandler(string[] videoFiels);
+        private delegate void DoImportHandler(string[] videoFiles);
         #endregion
 
         #region Delegates
         private delegate MessageBoxResult AskYesNoMessageHandler(string message);
         private delegate int CountOfOwnedWindowsDelegate();
         private delegate void DisplayOptionsDelegate(IMovieElement item);
-        private delegate TimeSpan GetTimeLinePresentValueEventHander();
+        private delegate TimeSpan GetTimeLinePresentValueEventHandler();
         private delegate void InitilizeLibraryEventHandler(LibraryName libraryType);
         private delegate void LoadMovieDelegate(string movieName);
         private delegate void NoArgDelegate();
@@ -403,8 +403,7 @@ namespace Calvirel.BrabeLor.UserControls
                             // its message box unwind before the application closes.
                             Thread installUpdateThread = new Thread(new ThreadStart(m_softwareUpdate.InstallTheUpdateFiles));
                             installUpdateThread.Start();
-                            NoArgDelegate noUse = new NoArgDelegate(CloseApp);
-                            this.Dispatcher.BeginInvoke(noUse, null);
+                            this.Dispatcher.BeginInvoke(new NoArgDelegate(CloseApp), null);
                         }
                     }
                     break;
@@ -974,8 +973,8 @@ namespace Calvirel.BrabeLor.UserControls
             FrameworkElement originalSource = e.OriginalSource as FrameworkElement;
             if (originalSource != null)
             {
-                IItem items = originalSource.DataContext as IItem;
-                if (items != null)
+                IItem item = originalSource.DataContext as IItem;
+                if (item != null)
                 {
                     // Don't update the current play time, just show the name of clip.
                     fieldName.Text = playbackManager.Name;
@@ -2140,8 +2139,7 @@ namespace Calvirel.BrabeLor.UserControls
             // are not shown to the user.
             if (ex is ApplicationException)
             {
-                ApplicationException exception = ex as ApplicationException;
-                MessageBoxWindow.Show(this.ParentWindow, exception.Message);
+                MessageBoxWindow.Show(this.ParentWindow, ex.Message);
             }
         }
 
