@@ -52,12 +52,12 @@ namespace Calvirel.BrabeLor.UserControls
         Thickness m_zeroMargin = new Thickness(0);
 
         private Brush m_dragEnterBrush =
-            new SolidColorBrush(System.Windows.Media.Color.FromRgb(234, 67, 145));
+            new SolidColorBrush(Color.FromRgb(234, 67, 145));
         private Brush m_backgroundBrush =
-            new SolidColorBrush(System.Windows.Media.Color.FromRgb(253, 239, 245));
+            new SolidColorBrush(Color.FromRgb(253, 239, 245));
 
         private Brush m_disabledBrush =
-            new SolidColorBrush(System.Windows.Media.Color.FromRgb(243, 243, 243));
+            new SolidColorBrush(Color.FromRgb(243, 243, 243));
 
         public IMovieElement SelectedItem
         {
@@ -167,7 +167,7 @@ namespace Calvirel.BrabeLor.UserControls
                 this.scrollViewer.LineLeft();
             }
 
-            Calvirel.BrabeLor.Utils.Trace.Warning("timeline control drag delta {0}", e.HorizontalChange);
+            Trace.Warning("timeline control drag delta {0}", e.HorizontalChange);
             if (this.ValueChangedEvent != null)
             {
                 this.ValueChangedEvent();
@@ -441,7 +441,7 @@ namespace Calvirel.BrabeLor.UserControls
                     // The target value is scaled by the same factor used in
                     // SetTimelineValueInternal, and localValue becomes the distance still to move
                     // from the current position.
-                    double localValue = value.TotalSeconds * 115740.75 - timeline.Value;
+                    double localValue = value.TotalSeconds * SelfDefineConvert.UNITSPERSECOND - timeline.Value;
                     TimeSpan downValue = SelfDefineConvert.ConvertDoubleToDateTime(localValue).TimeOfDay;
                     localValue = SelfDefineConvert.ConvertTimeSpanToDouble(downValue);
                     double durationTime = SelfDefineConvert.ConvertTimeSpanToDouble(duration);
@@ -526,7 +526,7 @@ namespace Calvirel.BrabeLor.UserControls
             this.timeline.IsInvoked = isInvoked;
             // The slider value is the time in seconds times the same factor used in the overload
             // above. Both places must use the same factor.
-            this.timeline.Value = value.TotalSeconds * 115740.75;
+            this.timeline.Value = value.TotalSeconds * SelfDefineConvert.UNITSPERSECOND;
 
             // A value of zero also scrolls back to the start so that position 0 is visible.
             if (value == TimeSpan.Zero)
@@ -607,8 +607,7 @@ namespace Calvirel.BrabeLor.UserControls
             // single track and always allows Copy.
             if (libraryName!=LibraryName.Movies)
             {
-                DragDropEffects effect = container.TimelineLibrary.GetDragDropEffect(libraryName, guid, e.AllowedEffects);
-                e.Effects = effect;
+                e.Effects = container.TimelineLibrary.GetDragDropEffect(libraryName, guid, e.AllowedEffects);
                 DropTargetHelper.DragEnter(Application.Current.MainWindow, e.Data, e.GetPosition(container),e.Effects);
 
                 // Only drops the library allows as Copy highlight the track.
@@ -679,7 +678,6 @@ namespace Calvirel.BrabeLor.UserControls
             LibraryName libraryName = (LibraryName)e.Data.GetData("Type");
             Guid guid = new Guid(e.Data.GetData("Guid").ToString());
             double offset=(double)e.Data.GetData("Offset");
-            LibraryName destinationType =(LibraryName )e.Data.GetData("Type");
             TimelineLibraryManager manager = TimelineLibraryManager.GetInstance();
             if (libraryName != LibraryName.Movies)
             {
@@ -743,8 +741,8 @@ namespace Calvirel.BrabeLor.UserControls
             pinkGlow.Opacity = 1;
         }
 
-        public event SliderMouseUpEventHandle SliderMouseUp;
-        public delegate void SliderMouseUpEventHandle(TimeSpan currentTime);
+        public event SliderMouseUpEventHandler SliderMouseUp;
+        public delegate void SliderMouseUpEventHandler(TimeSpan currentTime);
         private void Timeline_PreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             // The time is read from the sender, and the event is raised on button release so
