@@ -104,7 +104,7 @@ namespace Calvirel.BrabeLor.PresentationHelper
             TimeSpan scale = new TimeSpan(0, 0, 0);
             // Converts the current unit into seconds per label, and the line below turns that into
             // whole milliseconds.
-            double unitFrequency = Scale.CurrentUnit / 115740.75;
+            double unitFrequency = Scale.CurrentUnit / SelfDefineConvert.UNITSPERSECOND;
             TimeSpan timeStep = new TimeSpan(0, 0, 0, 0, (int)(unitFrequency * SCALEGROUP * 1000));
             double step = Scale.GetScaleWidth() * SCALEGROUP;
             // Number of label slots that fit in the usable width; the thumb's width is subtracted
