@@ -7,7 +7,7 @@ namespace Calvirel.BrabeLor.PresentationHelper
     /// <summary>
     /// Subtracts the parameter from the bound value; the default of 0 leaves the value unchanged.
     /// </summary>
-    public class SubductionConverter : IValueConverter
+    public class SubtractionConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
