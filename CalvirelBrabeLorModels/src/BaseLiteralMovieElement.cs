@@ -243,11 +243,11 @@ namespace Calvirel.BrabeLor.Models
                         continue;
                     }
 
-                    if (System.IO.File.Exists(path))
+                    if (File.Exists(path))
                     {
                         // Failures such as a locked file are swallowed so one file does not stop
                         // the rest.
-                        System.IO.File.Delete(path);
+                        File.Delete(path);
                     }
                 }
                 catch (Exception)

@@ -1,5 +1,3 @@
-using Calvirel.BrabeLor.Models;
-
 namespace Calvirel.BrabeLor.Models
 {
 	/// <summary>

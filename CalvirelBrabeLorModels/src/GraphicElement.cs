@@ -24,11 +24,11 @@ namespace Calvirel.BrabeLor.Models
             int height = 0;
             // Size is read from the image at fullPath; if nothing is written the zeros stand.
             // Position starts at the center the helper returns.
-            Calvirel.BrabeLor.Utils.Images.GetImageSize(fullPath, ref width, ref height);
+            Images.GetImageSize(fullPath, ref width, ref height);
 
             int centerX = 0;
             int centerY = 0;
-            Calvirel.BrabeLor.Utils.Images.GetCenterPosition(width, height, ref centerX, ref centerY);
+            Images.GetCenterPosition(width, height, ref centerX, ref centerY);
             m_position = new Point(centerX, centerY);
             m_size = new Size(width, height);
 

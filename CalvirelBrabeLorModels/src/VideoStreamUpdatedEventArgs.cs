@@ -12,7 +12,7 @@ namespace Calvirel.BrabeLor.Models
         /// Holds only a raw pointer to the caller's frame buffer; no data is copied. BufferSize is
         /// stored as given and is not checked against width and height.
         /// </summary>
-        public VideoStreamUpdatedEventArgs(System.IntPtr buffer, long bufferSize, int width, int height)
+        public VideoStreamUpdatedEventArgs(IntPtr buffer, long bufferSize, int width, int height)
         {
             m_buffer = buffer;
             m_bufferSize = bufferSize;
