@@ -35,7 +35,7 @@ namespace Calvirel.BrabeLor.Models
             // Both histories hold up to 8 entries, matching the base text history.
             m_angle = 0;
             m_behaviors = new List<EditBehavior>(8);
-            m_parameters = new List<GraphicParamters>(8);
+            m_parameters = new List<GraphicParameters>(8);
             
         }
         #endregion
@@ -89,7 +89,7 @@ namespace Calvirel.BrabeLor.Models
                 m_parameters.RemoveAt(0);
             }
 
-            GraphicParamters current = new GraphicParamters();
+            GraphicParameters current = new GraphicParameters();
             current.Position = Position;
             current.Size = Size;
             current.Angle = Angle;
@@ -133,7 +133,7 @@ namespace Calvirel.BrabeLor.Models
                 // or empty behavior
                 else if ((behavior == EditBehavior.Graphic) && (m_parameters.Count > 0))
                 {
-                    GraphicParamters parameters = m_parameters[m_parameters.Count - 1];
+                    GraphicParameters parameters = m_parameters[m_parameters.Count - 1];
                     // Each setter raises PropertyChanged before AfterUndo is raised.
                     Position = parameters.Position;
                     Size     = parameters.Size;
@@ -156,7 +156,7 @@ namespace Calvirel.BrabeLor.Models
             Graphic = 0, // this is an edit behavior to graphic-self
             Text // this is an edit behavior to text-3 value
         }
-        private struct GraphicParamters
+        private struct GraphicParameters
         {
             public Point Position;
             public Size  Size;
@@ -167,7 +167,7 @@ namespace Calvirel.BrabeLor.Models
         private Size m_size;
         private double m_angle;
         private List<EditBehavior> m_behaviors;
-        private List<GraphicParamters> m_parameters;
+        private List<GraphicParameters> m_parameters;
         #endregion
     }
 }
