@@ -75,7 +75,7 @@ namespace Calvirel.BrabeLor.CustomerControls
         /// <summary>
         /// True while a drop on the trash is being processed.
         /// </summary>
-        public bool IsDroped
+        public bool IsDropped
         {
             get;
             set;

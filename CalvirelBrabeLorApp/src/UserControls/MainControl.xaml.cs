@@ -1026,13 +1026,13 @@ namespace Calvirel.BrabeLor.UserControls
         private void BtnTrash_Drop(object sender, DragEventArgs e)
         {
             btnTrash.IsDragEnter = false;
-            btnTrash.IsDroped = true;
+            btnTrash.IsDropped = true;
             // Both casts expect the drag data to carry "Type" and "Guid" entries in exactly these
             // types. Data without them throws here.
             LibraryName libType = (LibraryName)e.Data.GetData("Type");
             Guid selectedUniqueID = (Guid)e.Data.GetData("Guid");
             DeleteItem(libType, selectedUniqueID);
-            btnTrash.IsDroped = false;
+            btnTrash.IsDropped = false;
             e.Handled = true;
         }
 
