@@ -113,7 +113,7 @@ namespace Calvirel.BrabeLor.UserControls
             }
             catch (Exception ex)
             {
-                Trace.Error("RecordControl: error happened when m_checkDriverSizeTimer_Elapsed", ex);
+                Trace.Error("RecordControl: error happened when m_checkDriveSpaceTimer_Elapsed", ex);
             }
         }
 
