@@ -66,7 +66,7 @@ namespace Calvirel.BrabeLor.Update
         }
 
         /// <summary>
-        /// 开始下载
+        /// Starts the download on its own thread.
         /// </summary>
         public void Start()
         {
@@ -75,7 +75,7 @@ namespace Calvirel.BrabeLor.Update
         }
 
         /// <summary>
-        /// 结束下载
+        /// Stops the download.
         /// </summary>
         public void Stop()
         {

@@ -27,9 +27,7 @@ namespace Calvirel.BrabeLor.Update
                 return val;
             }
 
-            val = SOFTWAREURL;
-
-            return val;
+            return SOFTWAREURL;
         }
 
         private static string GetUpdatePID()
@@ -40,9 +38,7 @@ namespace Calvirel.BrabeLor.Update
                 return val;
             }
 
-            val = PID;
-
-            return val;
+            return PID;
         }
 
         public static HttpWebResponse SendHttpWebRequest(string url, int timeout, string username, string password)
