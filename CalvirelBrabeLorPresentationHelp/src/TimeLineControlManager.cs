@@ -119,7 +119,7 @@ namespace Calvirel.BrabeLor.PresentationHelper
                 scale = scale.Add(timeStep);
                 // Each label's margin is the step less the label's own width, which keeps the
                 // labels evenly spaced. Only every fifth label shows its time.
-                this.textScales.Add(new TimeScale(scale, step - SCALETEXTWIDTH, (i + 1) % 5 == 0 ? true : false));
+                this.textScales.Add(new TimeScale(scale, step - SCALETEXTWIDTH, (i + 1) % 5 == 0));
 
             }
         }
