@@ -42,7 +42,7 @@ namespace Calvirel.BrabeLor.Models
 
         #region Public Methods
 
-        #region Implements IVideoElement
+        #region Implements IGraphic
 
         public Guid GraphicID
         {
