@@ -222,7 +222,7 @@ namespace Calvirel.BrabeLor.Models
         }
         #endregion
 
-        #region Implemnet IMovieElement Methods
+        #region Implement IMovieElement Methods
         /// <summary>
         /// Called this function when release any object in memory
         /// </summary>

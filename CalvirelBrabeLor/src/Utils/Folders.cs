@@ -196,7 +196,7 @@ namespace Calvirel.BrabeLor.Utils
 
         #endregion
 
-        #region MoiveLibary
+        #region MovieLibrary
         public static string GetMovieLibraryDirectory()
         {
             string buffer = GetProductDocumentDirectory();
