@@ -18,7 +18,7 @@ using System.Windows.Interop;
 namespace Calvirel.BrabeLor
 {
     /// <summary>
-    /// ProgressWindow.xaml 的交互逻辑
+    /// Interaction logic for ProgressWindow.xaml
     /// </summary>
 
     public partial class ProgressWindow : Window, IWindow

@@ -63,7 +63,7 @@ namespace Calvirel.BrabeLor
             // Another copy of this program that has no main window yet ends startup here, before
             // base.OnStartup raises the Startup event. A copy with a window is left to
             // Application_StartUp, which brings that window forward.
-            Process currentProcess = Process.GetCurrentProcess(); // 当前进程
+            Process currentProcess = Process.GetCurrentProcess();
             Process[] processList = Process.GetProcesses();
             foreach (Process p in processList)
             {

@@ -10,7 +10,7 @@ using Calvirel.BrabeLor.Models;
 namespace Calvirel.BrabeLor.UserControls
 {
     /// <summary>
-    /// PlaybackControl.xaml 的交互逻辑
+    /// Interaction logic for PlaybackControl.xaml
     /// </summary>
     public partial class PlaybackControl : UserControl
     {
